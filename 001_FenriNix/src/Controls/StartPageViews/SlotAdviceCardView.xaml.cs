@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FenriNix.Controls.StartPageViews {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SlotAdviceCardView : ContentView {
+
+        public SlotAdviceCardView() {
+            this.InitializeComponent();
+        }
+    }
+}

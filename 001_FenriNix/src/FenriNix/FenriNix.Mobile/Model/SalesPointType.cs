@@ -1,0 +1,10 @@
+namespace FenriNix.WebApi.Models
+{
+    public enum SalesPointType
+    {
+        Shop,
+        Restaurant,
+        Service,
+        Unknown
+    }
+}

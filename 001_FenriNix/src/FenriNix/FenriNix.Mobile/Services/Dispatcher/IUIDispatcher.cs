@@ -1,0 +1,9 @@
+using System;
+
+namespace FenriNix.Services
+{
+    public interface IUIDispatcher
+    {
+        void InvokeOnMainThread(Action a);
+    }
+}

@@ -1,0 +1,29 @@
+namespace FenriNix.Services.Navigation
+{
+    public enum KnownPage
+    {
+        Loading,
+        Onboarding,
+        SelectAirport,
+        Start,
+        Flights,
+        FlightDetails,
+        Parking,
+        Maps,
+        MapsDetails,
+        More,
+        SalesPoints,
+        SalesPointDetails,
+        Taxi,
+        Transportation,
+        Train,
+        Contact,
+        ViewWebContent,
+        TerminalFilter,
+        ListPicker,
+        ImportantInfo,
+        InfoScreen,
+        ProvideFeedback,
+        UserSettings
+    }
+}

@@ -1,0 +1,9 @@
+namespace FenriNix.Shims
+{
+	public interface IAppShim
+	{
+		void EnterOnboardingMode();
+		void EnterLoadingMode();
+		void EnterShellMode();
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace FenriNix.Shims
+{
+	public interface IDateTimeShim
+	{
+		DateTime Now { get; }
+		DateTime UtcNow { get; }
+		
+	}
+}

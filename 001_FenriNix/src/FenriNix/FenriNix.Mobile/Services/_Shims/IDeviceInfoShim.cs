@@ -1,0 +1,11 @@
+using System;
+
+namespace FenriNix.Shims
+{
+	public interface IDeviceInfoShim
+	{
+		string Platform { get; }
+		string Version { get; }
+
+	}
+}

@@ -1,0 +1,10 @@
+namespace FenriNix.ViewModels.Onboarding
+{
+    public enum OnboardingAction
+    {
+        Welcome,
+        PushNotification,
+        Geolocation,
+        AllDone
+    }
+}

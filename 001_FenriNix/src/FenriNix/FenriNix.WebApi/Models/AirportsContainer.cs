@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace FenriNix.WebApi.Models
+{
+    public class AirportsContainer
+    {
+        public bool DataNeedsToBeUpdated { get; set; }
+
+        public List<Airport> Airports { get; set; } = new List<Airport>();
+    }
+}

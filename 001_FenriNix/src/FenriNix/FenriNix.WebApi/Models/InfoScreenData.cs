@@ -1,0 +1,12 @@
+namespace FenriNix.WebApi.Models
+{
+    public class InfoScreenData
+    {
+        public InfoScreenItem InfoScreenItem { get; set; } = null;
+    }
+
+    public class InfoScreenItem
+    {
+        public string MainBody { get; set; }
+    }
+}

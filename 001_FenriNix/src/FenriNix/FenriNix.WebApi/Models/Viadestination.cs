@@ -1,0 +1,9 @@
+namespace FenriNix.WebApi.Models
+{
+    public class Viadestination
+    {
+        public string airportIATA { get; set; }
+        public string airportSwedish { get; set; }
+        public string airportEnglish { get; set; }
+    }
+}

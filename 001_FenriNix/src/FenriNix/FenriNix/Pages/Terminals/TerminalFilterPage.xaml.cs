@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FenriNix.Pages.Terminals
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TerminalFilterPage : ContentPage
+    {
+        public TerminalFilterPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

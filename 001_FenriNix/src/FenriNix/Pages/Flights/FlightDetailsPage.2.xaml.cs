@@ -1,0 +1,18 @@
+using Prism.Commands;
+using FenriNix.ViewModels.Start;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FenriNix.Pages.Flights
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class FlightDetailsPage : ContentPage
+    {
+        private DelegateCommand<string> OpenLink => (BindingContext as StartPageItemViewModel)?.Data?.OpenLinkCommand;
+        private string LinkUrl => (BindingContext as StartPageItemViewModel)?.Data?.LinkUrl;
+        private string ImageUrl => (BindingContext as StartPageItemViewModel)?.Data?.MainImageUrl;
+        private string ImageUrlBW => (BindingContext as StartPageItemViewModel)?.Data?.MainImageUrl;
+        private string Heading => (BindingContext as StartPageItemViewModel)?.Data?.MainHeading;
+        private string Body => (BindingContext as StartPageItemViewModel)?.Data?.MainBody;
+    }
+}

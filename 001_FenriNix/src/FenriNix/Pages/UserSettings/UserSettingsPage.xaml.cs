@@ -1,0 +1,13 @@
+using Xamarin.Forms.Xaml;
+
+namespace FenriNix.Pages.UserSettings
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class UserSettingsPage
+    {
+        public UserSettingsPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

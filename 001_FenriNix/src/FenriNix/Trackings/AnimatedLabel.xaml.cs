@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace FenriNix.Controls
+{
+    public sealed class AppHeaderLabel : Label
+    {
+        public AppHeaderLabel()
+        {
+        }
+    }
+}

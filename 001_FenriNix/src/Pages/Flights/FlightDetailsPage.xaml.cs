@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Threading.Tasks;
+using FenriNix.Pages.Popups;
+using FenriNix.Pages.Rosters;
+using FenriNix.Repositories.RoboKeysRepository;
+using FenriNix.ViewModels.ClothingInventory;
+using FenriNix.ViewModels.Flights;
+using FFImageLoading.Forms;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FenriNix.Pages.Flights
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class FlightDetailsPage : ContentPage
+    {
+        private bool _isIpad = false;
+        private bool _toolbarAdded = false;
+
+        public FlightDetailsPage ()
+		{
+            this.IsVisible = false;
+            BindingContextChanged += FlightDetailsPage_BindingContextChanged;
+			InitializeComponent ();
+		}
+
+        private void FlightDetailsPage_BindingContextChanged(object sender, EventArgs e)
+        {
+            if (this.BindingContext is FlightDetailsPageViewModel vm)
+            {
+                vm?.RefreshFlightCommand.Execute();
+                vm.RefreshFlightCommand = new Prism.Commands.DelegateCommand(async () =>
+                {
+                    vm.IsRefreshing = true;
+                    if (vm.Flight != null)
+                        await vm.OnAppearingAsync(new System.Collections.Generic.Dictionary<string, string>
+                    {
+                        {"flight", vm.Flight.ToAirportShortName }
+                    }, true);
+                    vm.IsRefreshing = false;
+                });
+                UpdateNavigationBar();
+                vm.PropertyChanged -= Vm_PropertyChanged;
+                vm.PropertyChanged += Vm_PropertyChanged;
+            }
+            this.IsVisible = true;
+        }
+
+        private void UpdateNavigationBar()
+        {
+            if (this?.BindingContext is FlightDetailsPageViewModel vm)
+            {
+                vm.ToolBarItems.Clear();
+                if (vm?.Flight == null)
+                {
+                    return;
+                }
+                if (vm.Flight?.ShowDestinationInfo ?? false)
+                {
+                    vm.ToolBarItems.Add(new ToolbarItem
+                    {
+                        Text = RoboKeysManager.ToolbarItemAirportInfo,
+                        Command = vm.AirportInfoCommand
+                    });
+                }
+
+                vm.ToolBarItems.Add(new ToolbarItem
+                {
+                    Text = RoboKeysManager.ToolbarItemRefresh,
+                    Command = vm.RefreshFlightCommand
+                });
+
+                if (vm.Flight?.SlotAdvice?.SlotAdviceActive ?? false)
+                {
+                    var isSchengen = vm.Flight.SlotAdvice.IsSchengen();
+                    vm.ToolBarItems.Add(new ToolbarItem
+                    {
+                        Text = isSchengen ? RoboKeysManager.ToolbarSlotAdviceInfo : RoboKeysManager.ToolbarItemSlotAdvice,
+                        Command = new Prism.Commands.DelegateCommand(() => vm.SlotAdviceToolbarItemModalCommand.Execute(isSchengen))
+                    });
+                }
+
+                if (vm.Flight?.IsArriving == false)
+                {
+                    if (vm.Flight?.HasTakenOff != true)
+                    {
+                        if (vm.Flight?.DestinationValidForBoardingPassTakeOff == null ||
+                            vm.Flight?.DestinationValidForBoardingPassTakeOff == true)
+                        {
+                            vm.ToolBarItems.Add(new ToolbarItem
+                            {
+                                Text = RoboKeysManager.BoardingPassToolbarItem,
+                                Command = new Prism.Commands.DelegateCommand(() => _ = Device.InvokeOnMainThreadAsync(() => Navigation.PushModalAsync(new QrPopupPage(vm.Flight.FlightProperties, vm.RenlefenCorrelationID, Flight: vm.Flight)))),
+                                Priority = 1
+                            });
+                        }
+                    }
+                }
+
+                if (vm.Flight?.HasParkingStand == true)
+                {
+                    vm.ToolBarItems.Add(new ToolbarItem
+                    {
+                        Text = RoboKeysManager.ToolbarItemPettingZoo,
+                        Command = new Prism.Commands.DelegateCommand(() => _ = Device.InvokeOnMainThreadAsync(() => Navigation.PushModalAsync(new WebViewPopupPage(vm.Flight?.PettingZooUrl, vm.Flight?.PettingZooTitle)))),
+                        Priority = 1
+                    });
+                }
+
+                _toolbarAdded = true;
+
+                if (_isIpad)
+                {
+                    Device.InvokeOnMainThreadAsync(() =>
+                    {
+                        foreach (var item in vm.ToolBarItems)
+                        {
+                            ToolbarItems.Add(item);
+                        }
+                    });
+                }
+            }
+        }
+
+        private void Vm_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(FlightDetailsPageViewModel.Flight))
+            {
+                UpdateNavigationBar();
+            }
+        }
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            if (Device.Idiom == TargetIdiom.Tablet)
+            {
+                _isIpad = true;
+            }
+            if (!_toolbarAdded)
+            {
+                UpdateNavigationBar();
+            }
+
+           
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            AnimatedRemarksLabel?.ShutDown();
+        }
+
+        [SuppressMessage("Xamarin.Linker", "XA2002:Avoid self referential type argument to generics", Justification = "Technical DEBT")]
+        private async void FlightCodesharesMore_Tapped(object sender, EventArgs e)
+        {
+            if (this.BindingContext is FlightDetailsPageViewModel vm)
+            {
+                if (CodesharesLabel.MaxLines < 255)
+                {
+                    CodesharesLabel.SetBindingContext(CodesharesLabel.GetBindingContext<FlightDetailsPageViewModel>(nameof(FlightItemViewModel.CodesharesStringFull)), new List<Expression<Func<FlightDetailsPageViewModel, dynamic>>>
+                    {
+                        x => x.Flight.CodesharesStringFull
+                    });
+                    CodesharesLabel.MaxLines = 255;
+                }
+                else
+                {
+                    CodesharesLabel.SetBindingContext(CodesharesLabel.GetBindingContext<FlightDetailsPageViewModel>(nameof(FlightItemViewModel.CodesharesString)), new List<Expression<Func<FlightDetailsPageViewModel, dynamic>>>
+                    {
+                        x => x.Flight.CodesharesString
+                    });
+                    CodesharesLabel.MaxLines = 1;
+                }
+            }
+        }
+
+        private async void DestinationInfo_Tapped(object sender, EventArgs e)
+        {
+            if (BindingContext is FlightDetailsPageViewModel vm)
+            {
+                if (DestinationInfo.VerticalOptions.Alignment == LayoutAlignment.Center)
+                {
+                    DestinationInfo.VerticalOptions = LayoutOptions.FillAndExpand;
+                    DestinationImage.VerticalOptions = LayoutOptions.FillAndExpand;
+                    myGrid.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(1, GridUnitType.Star) } };
+                    myGrid1.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(2, GridUnitType.Star) } };
+                    myGrid2.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(1, GridUnitType.Star) } };
+                }
+                else
+                {
+                    DestinationInfo.VerticalOptions = LayoutOptions.CenterAndExpand;
+                    DestinationImage.VerticalOptions = LayoutOptions.Center;
+                    myGrid.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(0.15, GridUnitType.Star) } };
+                    myGrid1.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(0.5, GridUnitType.Star) } };
+                    myGrid2.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(0.35, GridUnitType.Star) } };
+                }
+                await vm.ShowDestinationInfoAsync();
+            }
+        }
+
+        [SuppressMessage("Xamarin.Linker", "XA2002:Avoid self referential type argument to generics", Justification = "Technical DEBT")]
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            if (this.BindingContext is FlightDetailsPageViewModel vm)
+            {
+                if (ContainerFrame != null)
+                {
+                    var bindings = new List<Expression<Func<FlightDetailsPageViewModel, dynamic>>>
+                    {
+                        x => x.Flight.ShowDestinationInfo
+                    };
+                    if (!(ContainerFrame.GestureRecognizers?.Any() ?? false) && vm.Flight?.ShowDestinationInfo == true)
+                    {
+                        var grInfo = new TapGestureRecognizer { Command = new Command(() => DestinationInfo_Tapped(ContainerFrame, EventArgs.Empty)) };
+                        ContainerFrame.GestureRecognizers.Add(grInfo);
+                        bindings.Add(x => x.Flight.DestinationImageUrl);
+                        bindings.Add(x => x.Flight.DestinationTemperature);
+                        bindings.Add(x => x.Flight.DestinationLocalTime);
+                    }
+                    ContainerFrame.SetBindingContext(vm?.Flight?.GetBindingContext<FlightDetailsPageViewModel>(nameof(FlightItemViewModel.ShowDestinationInfo)), bindings);
+                }
+                var grCodehares = new TapGestureRecognizer { Command = new Command(() => FlightCodesharesMore_Tapped(CodesharesLabel, EventArgs.Empty)) };
+                CodesharesLabel.GestureRecognizers.Add(grCodehares);
+
+                if (this.RoboKeysKey != null)
+                {
+                    RoboKeysManager.Keys.AddOrUpdate($"{nameof(FlightDetailsPageViewModel)}{nameof(FlightDetailsPageViewModel.FlightId)}", vm.FlightId, (r, s) => vm.FlightId);
+                    RoboKeysManager.Keys.AddOrUpdate($"{nameof(FlightDetailsPage)}{nameof(FlightDetailsPage.RoboKeysKey)}", this.RoboKeysKey, (r, s) => this.RoboKeysKey);
+                    this.RoboKeysBackupPropertyName = nameof(FlightDetailsPageViewModel.FlightCloneList);
+                    this.RoboKeysPropertyName = nameof(FlightDetailsPageViewModel.FlightClone);
+                    var rosterFlightVM = new FlightListItemViewModelRoboKeysBased();
+                    vm.FlightClone = rosterFlightVM.ConvertFromFlightItemViewModel(vm.NavigationParams["flight"]);
+                }
+
+                vm.ToolBarItems.Clear();
+                this.BindingContext.SetBindingContext(this.GetBindingContext<FlightItemViewModel>(nameof(FlightItemViewModel.CurrentActiveRemarksString)),
+                    new List<Expression<Func<FlightDetailsPageViewModel, dynamic>>>()
+                    {
+                        x => x.Flight,
+                        x => x.Flight.CurrentActiveRemarksString,
+                        });
+                UpdateNavigationBar();
+                _ = Task.Run(async () => await vm.UpdateCurrentAirportShortNameForGeoFenceAsync());
+            }
+        }
+        }
+}
