@@ -101,6 +101,7 @@ namespace FenriNix.Services
                     queryParams.Add("fetch", "True");
                     queryParams.Add("airport", flightParts[0]);
                     queryParams.Add("notification", "True");
+                    await _navigationService.PushAsync(KnownPage.FlightDetails, queryParams, true);
                     break;
                 case "flights":
                     _analyticsRecorder.RecordDeepLink(uri.ToString());

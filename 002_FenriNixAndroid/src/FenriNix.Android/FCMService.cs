@@ -47,7 +47,8 @@ namespace FenriNix.Droid.Services
                 if (message.Data != null && message.Data.ContainsKey("alert"))
                 {
                     // Retrieve the Alert part
-                    Alert data1 = JsonConvert.DeserializeObject<Alert>(message.Data["alert"]);
+                    Alert data1 = null;
+                    try { data1 = JsonConvert.DeserializeObject<Alert>(message.Data["alert"]); } catch (JsonException) { }
                     if (data1 == null)
                     {
                         // Failed to parse data, return default alert, as debug message

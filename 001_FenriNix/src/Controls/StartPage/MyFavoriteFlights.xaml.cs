@@ -51,6 +51,7 @@ namespace FenriNix.Controls.StartPageViews
         {
             internal object[] parentValues;
             internal MyFavoriteFlights root;
+            internal object LoadDataTemplate() => CreateFlightItem();
         }
     }
 }

@@ -1,7 +1,5 @@
 using Xamarin.Forms;
 using FenriNix.ViewModels;
-using FenriNix.Controls.Generic;
-using FenriNix.Facades;
 using FenriNix.ViewModels.Flights;
 using FenriNix.Behaviors;
 
@@ -10,25 +8,9 @@ namespace FenriNix.Controls.StartPageViews
     /// <summary>
     /// Displays the list of favourite flights and their information.
     /// </summary>
-    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     [Xamarin.Forms.Xaml.XamlFilePath("Controls/StartPageViews/MyFavoriteFlights.xaml")]
     public partial class MyFavoriteFlights : ContentView
     {
-        private StackLayout myFavoritesFlightsRepeater;
-
-        public MyFavoriteFlights()
-        {
-            InitializeComponent();
-        }
-
-        private void InitializeComponent()
-        {
-            myFavoritesFlightsRepeater = new StackLayout();
-            BindableLayout.SetItemTemplate(myFavoritesFlightsRepeater, new DataTemplate(CreateFlightItem));
-            myFavoritesFlightsRepeater.SetBinding(BindableLayout.ItemsSourceProperty, "MyFavoritesFlightItems");
-            Content = myFavoritesFlightsRepeater;
-        }
-
         private static View CreateFlightItem()
         {
             var header = new StackLayout();

@@ -53,6 +53,8 @@ namespace FenriNix.Controls
             }
         }
 
+        public void ShutDown() => ViewExtensions.CancelAnimations(TextLabel);
+
         private static void LabelTextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var control = (AnimatedLabel)bindable;

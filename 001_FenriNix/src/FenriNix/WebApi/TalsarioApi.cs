@@ -113,7 +113,7 @@ namespace FenriNix.WebApi
         /// <returns></returns>
         public async Task<ParkingMapData> LoadParkingMap()
         {
-            string timestampKey = string.Format(CultureInfo.InvariantCulture, "terminal_map_timestamp_{0}_{1}", _language, ViewModelLocator.Instance.CurrentAirportViewModel.ICAO);
+            string timestampKey = string.Format(CultureInfo.InvariantCulture, "parking_map_timestamp_{0}_{1}", _language, ViewModelLocator.Instance.CurrentAirportViewModel.ICAO);
 
             long timestamp = GetTimestamp(timestampKey);
 

@@ -4,10 +4,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using FenriNix.Pages.Popups;
-using FenriNix.Pages.Rosters;
-using FenriNix.Repositories.RoboKeysRepository;
-using FenriNix.ViewModels.ClothingInventory;
+using FenriNix.Globalization;
+using FenriNix.ViewModels;
 using FenriNix.ViewModels.Flights;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
@@ -26,6 +24,7 @@ namespace FenriNix.Pages.Flights
             this.IsVisible = false;
             BindingContextChanged += FlightDetailsPage_BindingContextChanged;
 			InitializeComponent ();
+            BindingContext = ViewModelLocator.Instance.FlightDetailsPageViewModel;
 		}
 
         private void FlightDetailsPage_BindingContextChanged(object sender, EventArgs e)
@@ -63,53 +62,16 @@ namespace FenriNix.Pages.Flights
                 {
                     vm.ToolBarItems.Add(new ToolbarItem
                     {
-                        Text = RoboKeysManager.ToolbarItemAirportInfo,
+                        Text = Strings.Information,
                         Command = vm.AirportInfoCommand
                     });
                 }
 
                 vm.ToolBarItems.Add(new ToolbarItem
                 {
-                    Text = RoboKeysManager.ToolbarItemRefresh,
+                    Text = Strings.Refresh,
                     Command = vm.RefreshFlightCommand
                 });
-
-                if (vm.Flight?.SlotAdvice?.SlotAdviceActive ?? false)
-                {
-                    var isSchengen = vm.Flight.SlotAdvice.IsSchengen();
-                    vm.ToolBarItems.Add(new ToolbarItem
-                    {
-                        Text = isSchengen ? RoboKeysManager.ToolbarSlotAdviceInfo : RoboKeysManager.ToolbarItemSlotAdvice,
-                        Command = new Prism.Commands.DelegateCommand(() => vm.SlotAdviceToolbarItemModalCommand.Execute(isSchengen))
-                    });
-                }
-
-                if (vm.Flight?.IsArriving == false)
-                {
-                    if (vm.Flight?.HasTakenOff != true)
-                    {
-                        if (vm.Flight?.DestinationValidForBoardingPassTakeOff == null ||
-                            vm.Flight?.DestinationValidForBoardingPassTakeOff == true)
-                        {
-                            vm.ToolBarItems.Add(new ToolbarItem
-                            {
-                                Text = RoboKeysManager.BoardingPassToolbarItem,
-                                Command = new Prism.Commands.DelegateCommand(() => _ = Device.InvokeOnMainThreadAsync(() => Navigation.PushModalAsync(new QrPopupPage(vm.Flight.FlightProperties, vm.RenlefenCorrelationID, Flight: vm.Flight)))),
-                                Priority = 1
-                            });
-                        }
-                    }
-                }
-
-                if (vm.Flight?.HasParkingStand == true)
-                {
-                    vm.ToolBarItems.Add(new ToolbarItem
-                    {
-                        Text = RoboKeysManager.ToolbarItemPettingZoo,
-                        Command = new Prism.Commands.DelegateCommand(() => _ = Device.InvokeOnMainThreadAsync(() => Navigation.PushModalAsync(new WebViewPopupPage(vm.Flight?.PettingZooUrl, vm.Flight?.PettingZooTitle)))),
-                        Priority = 1
-                    });
-                }
 
                 _toolbarAdded = true;
 
@@ -162,18 +124,12 @@ namespace FenriNix.Pages.Flights
             {
                 if (CodesharesLabel.MaxLines < 255)
                 {
-                    CodesharesLabel.SetBindingContext(CodesharesLabel.GetBindingContext<FlightDetailsPageViewModel>(nameof(FlightItemViewModel.CodesharesStringFull)), new List<Expression<Func<FlightDetailsPageViewModel, dynamic>>>
-                    {
-                        x => x.Flight.CodesharesStringFull
-                    });
+                    CodesharesLabel.SetBinding(Label.TextProperty, $"{nameof(FlightDetailsPageViewModel.Flight)}.{nameof(FlightItemViewModel.CodesharesStringFull)}");
                     CodesharesLabel.MaxLines = 255;
                 }
                 else
                 {
-                    CodesharesLabel.SetBindingContext(CodesharesLabel.GetBindingContext<FlightDetailsPageViewModel>(nameof(FlightItemViewModel.CodesharesString)), new List<Expression<Func<FlightDetailsPageViewModel, dynamic>>>
-                    {
-                        x => x.Flight.CodesharesString
-                    });
+                    CodesharesLabel.SetBinding(Label.TextProperty, $"{nameof(FlightDetailsPageViewModel.Flight)}.{nameof(FlightItemViewModel.CodesharesString)}");
                     CodesharesLabel.MaxLines = 1;
                 }
             }
@@ -211,40 +167,16 @@ namespace FenriNix.Pages.Flights
             {
                 if (ContainerFrame != null)
                 {
-                    var bindings = new List<Expression<Func<FlightDetailsPageViewModel, dynamic>>>
-                    {
-                        x => x.Flight.ShowDestinationInfo
-                    };
                     if (!(ContainerFrame.GestureRecognizers?.Any() ?? false) && vm.Flight?.ShowDestinationInfo == true)
                     {
                         var grInfo = new TapGestureRecognizer { Command = new Command(() => DestinationInfo_Tapped(ContainerFrame, EventArgs.Empty)) };
                         ContainerFrame.GestureRecognizers.Add(grInfo);
-                        bindings.Add(x => x.Flight.DestinationImageUrl);
-                        bindings.Add(x => x.Flight.DestinationTemperature);
-                        bindings.Add(x => x.Flight.DestinationLocalTime);
                     }
-                    ContainerFrame.SetBindingContext(vm?.Flight?.GetBindingContext<FlightDetailsPageViewModel>(nameof(FlightItemViewModel.ShowDestinationInfo)), bindings);
                 }
                 var grCodehares = new TapGestureRecognizer { Command = new Command(() => FlightCodesharesMore_Tapped(CodesharesLabel, EventArgs.Empty)) };
                 CodesharesLabel.GestureRecognizers.Add(grCodehares);
 
-                if (this.RoboKeysKey != null)
-                {
-                    RoboKeysManager.Keys.AddOrUpdate($"{nameof(FlightDetailsPageViewModel)}{nameof(FlightDetailsPageViewModel.FlightId)}", vm.FlightId, (r, s) => vm.FlightId);
-                    RoboKeysManager.Keys.AddOrUpdate($"{nameof(FlightDetailsPage)}{nameof(FlightDetailsPage.RoboKeysKey)}", this.RoboKeysKey, (r, s) => this.RoboKeysKey);
-                    this.RoboKeysBackupPropertyName = nameof(FlightDetailsPageViewModel.FlightCloneList);
-                    this.RoboKeysPropertyName = nameof(FlightDetailsPageViewModel.FlightClone);
-                    var rosterFlightVM = new FlightListItemViewModelRoboKeysBased();
-                    vm.FlightClone = rosterFlightVM.ConvertFromFlightItemViewModel(vm.NavigationParams["flight"]);
-                }
-
                 vm.ToolBarItems.Clear();
-                this.BindingContext.SetBindingContext(this.GetBindingContext<FlightItemViewModel>(nameof(FlightItemViewModel.CurrentActiveRemarksString)),
-                    new List<Expression<Func<FlightDetailsPageViewModel, dynamic>>>()
-                    {
-                        x => x.Flight,
-                        x => x.Flight.CurrentActiveRemarksString,
-                        });
                 UpdateNavigationBar();
                 _ = Task.Run(async () => await vm.UpdateCurrentAirportShortNameForGeoFenceAsync());
             }

@@ -146,7 +146,7 @@ namespace FenriNix.Services
         {
             try
             {
-                return await _cache.ReadJsonFileAsync<List<ConfigurationData>>(AirportMobileSettingsFilename);
+                return await _cache.ReadJsonFileAsync<List<ConfigurationData>>(ConfigCacheFilename);
             }
             catch (Exception)
             {
@@ -172,7 +172,7 @@ namespace FenriNix.Services
         {
             try
             {
-                return await _cache.ReadJsonFileAsync<List<AirportSettings>>(ConfigCacheFilename);
+                return await _cache.ReadJsonFileAsync<List<AirportSettings>>(AirportMobileSettingsFilename);
             }
             catch (Exception)
             {

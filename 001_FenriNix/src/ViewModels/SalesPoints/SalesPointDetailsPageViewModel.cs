@@ -145,7 +145,7 @@ namespace FenriNix.ViewModels.SalesPoints
         public override void OnAppearing()
         {
             if (AirportWasChanged)
-                Navigation.PopAsync(useModalNavigation: true);
+                Navigation.PopAsync(true);
         }
 
         public override void OnDisappearing()

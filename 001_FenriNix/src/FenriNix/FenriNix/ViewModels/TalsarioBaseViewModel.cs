@@ -119,6 +119,8 @@ namespace FenriNix.ViewModels
             Navigation.PopModalAsync();
         }
 
+        protected bool Set<T>(ref T storage, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) => SetProperty(ref storage, value, propertyName);
+
         public virtual void OnNavigatedTo(INavigationParameters parameters)
         {
         }

@@ -20,6 +20,7 @@ namespace FenriNix.Pages.Flights
         public FlightsPage()
         {
             InitializeComponent();
+            FlightsList.ItemTemplate = new DataTemplate(new FlightItemTemplate { root = this }.LoadDataTemplate);
 
             var vm = BindingContext as FlightsViewModel;
 
@@ -173,6 +174,7 @@ namespace FenriNix.Pages.Flights
             }
             catch(Exception)
             {
+                MessagingCenter.Send<string>("App", "FavoritesAnimated");
                 AL.IsVisible = false;
             }
         }

@@ -9,17 +9,12 @@ using Xamarin.Forms.Xaml;
 
 namespace FenriNix.Pages.Flights
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FlightsPage : ContentPage
     {
-        public FlightsPage()
-        {
-            InitializeComponent();
-
-        }
-
         private sealed partial class FlightItemTemplate
         {
+            internal FlightsPage root;
+
             internal object LoadDataTemplate()
             {
                 var cell = new ViewCell();

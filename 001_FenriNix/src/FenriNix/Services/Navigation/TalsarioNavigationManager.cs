@@ -49,12 +49,12 @@ namespace FenriNix.Services.Navigation
             return p;
         }
 
-        public Task PushModalAsync(KnownPage page, bool animate)
+        public Task PushModalAsync(KnownPage page, bool animate = true)
         {
             return Shell.Current?.Navigation == null ? Application.Current.MainPage.Navigation.PushModalAsync(ResolvePage(page), animate) : Shell.Current.Navigation.PushModalAsync(ResolvePage(page), animate);
         }
 
-        public Task PushModalAsync(KnownPage page, INavigationParameters queryParams, bool animate)
+        public Task PushModalAsync(KnownPage page, INavigationParameters queryParams, bool animate = true)
         {
             Page p = ResolvePage(page);
             INavigationAware vm = p.BindingContext as INavigationAware;
@@ -150,6 +150,10 @@ namespace FenriNix.Services.Navigation
                     return "/SalesPoints/Details";
                 case KnownPage.Taxi:
                     return "/Taxi/Taxi";
+                case KnownPage.Maps:
+                    return "/" + basePath + "/Map";
+                case KnownPage.More:
+                    return "/" + basePath + "/More";
                 default:
                     // route not known, default to Start
                     return "/" + basePath + "/Start";

@@ -1,7 +1,4 @@
 using Prism.Commands;
-using FenriNix.Business.FlightManager;
-using FenriNix.DataStore.EntityAccess;
-using FenriNix.DataStore.Model.Destinations;
 using FenriNix.Extensions;
 using FenriNix.Globalization;
 

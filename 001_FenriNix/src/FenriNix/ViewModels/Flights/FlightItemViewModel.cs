@@ -781,6 +781,8 @@ namespace FenriNix.ViewModels.Flights
             }
         }
 
+        public string CodesharesStringFull => CodesharesString;
+
         /// <summary>
         /// String representation of any viadestinations for the flight
         /// </summary>

@@ -13,6 +13,11 @@ namespace FenriNix.Services
         Success
     }
 
+    // Keys of an airport's ConfigurationData value pairs (parsed by name)
+    public enum ConfigurationManagerKey
+    {
+    }
+
     public interface IConfigurationService
     {
         Task<ConfigurationResponse> LoadConfigurations();

@@ -6,6 +6,6 @@ namespace FenriNix.Services
     public interface ICrowdLevelsService
     {
         Task Refresh(string airportIata);
-        (int, int, DateTime) GetCrowdLevelsFor(string airportIata, string terminal);
+        (int crowdLevel, int crowLevelMax, DateTime lastUpdated) GetCrowdLevelsFor(string airportIata, string terminal);
     }
 }

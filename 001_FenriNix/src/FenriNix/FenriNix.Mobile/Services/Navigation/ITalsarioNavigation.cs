@@ -9,9 +9,9 @@ namespace FenriNix.Services.Navigation
     {
         Task PopToRoot();
 
-        Task PushModalAsync(KnownPage page, bool animate);
+        Task PushModalAsync(KnownPage page, bool animate = true);
 
-        Task PushModalAsync(KnownPage page, INavigationParameters queryParams, bool animate);
+        Task PushModalAsync(KnownPage page, INavigationParameters queryParams, bool animate = true);
 
         Task PopModalAsync(bool animated = true);
 

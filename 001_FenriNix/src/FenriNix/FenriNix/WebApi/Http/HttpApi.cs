@@ -35,7 +35,7 @@ namespace FenriNix.WebApi.Http
 
         public HttpApi(string endpointUri)
         {
-            _endpointUri = endpointUri;
+            _endpointUri = Environment.GetEnvironmentVariable("TALSARIO_API_URL") ?? endpointUri;
         }
 
         public string ETag { get; set; }

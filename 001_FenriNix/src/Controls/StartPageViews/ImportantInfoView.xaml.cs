@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FenriNix.Controls.StartPageViews
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ImportantInfoView : ContentView
+    {
+        public ImportantInfoView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace FenriNix.Tests
+{
+    // Runs the built examples/Host as its users do: a child process with its own app-data folder,
+    // commands typed on stdin, the screen read from stdout up to "=== ready".
+    public sealed class Phone : IDisposable
+    {
+        readonly Process _process;
+        public string DataHome { get; }
+        public string Screen { get; private set; }
+
+        public Phone(string apiUrl, string location = null, string dataHome = null, IDictionary<string, string> env = null)
+        {
+            DataHome = dataHome ?? Directory.CreateTempSubdirectory("fenrinix-").FullName;
+            var info = new ProcessStartInfo("dotnet", HostDll())
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+                StandardOutputEncoding = Encoding.UTF8,
+            };
+            info.Environment["TALSARIO_API_URL"] = apiUrl;
+            info.Environment["XDG_DATA_HOME"] = DataHome;
+            info.Environment["HOME"] = DataHome;
+            if (location != null)
+                info.Environment["FENRINIX_LOCATION"] = location;
+            else
+                info.Environment.Remove("FENRINIX_LOCATION");
+            foreach (var kv in env ?? new Dictionary<string, string>())
+                info.Environment[kv.Key] = kv.Value;
+            _process = Process.Start(info);
+            _process.ErrorDataReceived += (s, e) => { };
+            _process.BeginErrorReadLine();
+            Screen = ReadScreen();
+        }
+
+        public static string RepoRoot()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "FenriNix.sln")))
+                dir = dir.Parent;
+            return dir.FullName;
+        }
+
+        static string HostDll()
+        {
+            var configuration = AppContext.BaseDirectory.Contains($"{Path.DirectorySeparatorChar}Release{Path.DirectorySeparatorChar}") ? "Release" : "Debug";
+            return Path.Combine(RepoRoot(), "examples", "Host", "bin", configuration, "net10.0", "Host.dll");
+        }
+
+        public string Do(string command)
+        {
+            _process.StandardInput.WriteLine(command);
+            _process.StandardInput.Flush();
+            return Screen = ReadScreen();
+        }
+
+        // Types commands until the screen shows the text (or gives up after a few waits).
+        public string WaitFor(string text, int tries = 20)
+        {
+            for (int i = 0; i < tries && !Screen.Contains(text); i++)
+                Do("wait 500");
+            return Screen;
+        }
+
+        string ReadScreen()
+        {
+            var read = Task.Run(() =>
+            {
+                var sb = new StringBuilder();
+                string line;
+                while ((line = _process.StandardOutput.ReadLine()) != null && line != "=== ready")
+                    sb.AppendLine(line);
+                return sb.ToString();
+            });
+            if (!read.Wait(TimeSpan.FromSeconds(60)))
+                throw new TimeoutException("no screen from the host");
+            return read.Result;
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                if (!_process.HasExited)
+                {
+                    _process.StandardInput.WriteLine("quit");
+                    if (!_process.WaitForExit(10000))
+                        _process.Kill(true);
+                }
+            }
+            catch (Exception)
+            {
+            }
+            _process.Dispose();
+        }
+    }
+}
