@@ -24,7 +24,7 @@ namespace FenriNix
             InitializeComponent();
 
             // The language chosen in the settings, applied before the services read it
-            if (Properties.TryGetValue("EnglishSelected", out var english) && english is bool isEnglish)
+            if (Properties.TryGetValue("EnglishSelected", out var english) && bool.TryParse(english as string, out var isEnglish))
                 CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = new CultureInfo(isEnglish ? "en" : "sv");
 
             var sl = ServiceLocator.Instance;

@@ -43,9 +43,7 @@ namespace AndroidX.Core.App
 
     public class NotificationCompat
     {
-        public const int BadgeIconNone = 0;
         public const int BadgeIconSmall = 1;
-        public const int BadgeIconLarge = 2;
 
         public class Builder
         {

@@ -19,7 +19,6 @@ namespace Android.Content
         public const string LocationService = "location";
 
         public virtual Android.Content.Res.Resources Resources => Android.Content.Res.Resources.System;
-        public virtual Context ApplicationContext => Android.App.Application.Context;
 
         public virtual object GetSystemService(string name) => DeviceState.SystemService(name);
 
@@ -37,7 +36,6 @@ namespace Android.Content
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
 
         public Intent() { }
-        public Intent(string action) { Action = action; }
         public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
         public Intent(Context packageContext, Type type) { ComponentType = type; }
         public Intent(string action, Android.Net.Uri uri, Context packageContext, Type type) { Action = action; Data = uri; ComponentType = type; }
@@ -54,23 +52,17 @@ namespace Android.Content
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent PutExtra(string name, string value) { (Extras ??= new Bundle()).PutString(name, value); return this; }
         public string GetStringExtra(string name) => Extras?.GetString(name);
-        public bool HasExtra(string name) => Extras != null && Extras.ContainsKey(name);
-
-        public override string ToString() =>
-            string.Join(" ", new[] { Action, DataString, ComponentType?.FullName }).Replace("  ", " ").Trim();
     }
 
     public interface ISharedPreferences
     {
         string GetString(string key, string defValue);
-        bool Contains(string key);
         ISharedPreferencesEditor Edit();
     }
 
     public interface ISharedPreferencesEditor
     {
         ISharedPreferencesEditor PutString(string key, string value);
-        ISharedPreferencesEditor Remove(string key);
         void Apply();
         bool Commit();
     }
@@ -100,10 +92,8 @@ namespace Android.Content
         }
 
         public string GetString(string key, string defValue) { lock (_values) return _values.TryGetValue(key, out var v) ? v : defValue; }
-        public bool Contains(string key) { lock (_values) return _values.ContainsKey(key); }
         public ISharedPreferencesEditor Edit() => this;
         public ISharedPreferencesEditor PutString(string key, string value) { lock (_values) _pending[key] = value; return this; }
-        public ISharedPreferencesEditor Remove(string key) { lock (_values) _pending[key] = null; return this; }
         public void Apply() => Commit();
 
         public bool Commit()
@@ -124,7 +114,7 @@ namespace Android.Content
 namespace Android.Content.PM
 {
     public enum Permission { Denied = -1, Granted = 0 }
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, User = 2, Sensor = 4 }
+    public enum ScreenOrientation { Unspecified = -1, Portrait = 1 }
     public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
 
     [Flags]

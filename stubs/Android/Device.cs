@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json;
-using System.Threading.Tasks;
 using Android.Content;
 using Android.Content.PM;
 using Xamarin.Forms;
@@ -19,7 +18,8 @@ namespace Android.App
         static readonly NotificationManager Notifications = new NotificationManager();
         static readonly Android.Locations.LocationManager Locations = new Android.Locations.LocationManager();
 
-        internal static string DataDir => Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+        // The app's data folder (created if missing: without it .NET returns "" and files would land in the working directory).
+        internal static string DataDir => Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
         static string PermissionsFile => Path.Combine(DataDir, "android", "permissions.json");
 
         internal static object SystemService(string name) => name switch
@@ -50,8 +50,12 @@ namespace Android.App
             File.WriteAllText(PermissionsFile, JsonSerializer.Serialize(Permissions));
         }
 
+        // The installed app: the loaded assemblies built against Mono.Android.
+        internal static IEnumerable<Assembly> AppAssemblies() =>
+            AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == "Mono.Android"));
+
         internal static IEnumerable<Type> AppTypes() =>
-            AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
+            AppAssemblies().SelectMany(a =>
             {
                 try { return a.GetTypes(); }
                 catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
@@ -119,8 +123,7 @@ namespace Android.App
         static Type Resolve(Intent intent) =>
             DeviceState.AppTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) &&
                 t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action) &&
-                    (f.DataScheme == null ? intent.Data == null : f.DataScheme == intent.Data?.Scheme) &&
-                    (f.DataHost == null || f.DataHost == intent.Data?.Host)));
+                    (f.DataScheme == null ? intent.Data == null : f.DataScheme == intent.Data?.Scheme)));
 
         internal static void Pause(Activity a)
         {
@@ -185,7 +188,7 @@ namespace Android.App
                 (t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher ?? false));
             if (launcher == null)
                 throw new InvalidOperationException("No activity with [Activity(MainLauncher = true)] in the loaded assemblies.");
-            var intent = new Intent(Intent.ActionMain) { ComponentType = launcher };
+            var intent = new Intent { Action = Intent.ActionMain, ComponentType = launcher };
             intent.AddFlags(ActivityFlags.NewTask);
             ActivityManager.Deliver(intent);
         });
@@ -233,14 +236,12 @@ namespace Android.Locations
         public string Provider { get; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
-        public long Time { get; set; }
     }
 
     // The GPS: the fix comes from FENRINIX_LOCATION=lat,lon; unset means no fix.
     public class LocationManager
     {
         public const string GpsProvider = "gps";
-        public const string NetworkProvider = "network";
 
         public bool IsProviderEnabled(string provider) => true;
 
@@ -254,7 +255,7 @@ namespace Android.Locations
                 !double.TryParse(parts[0].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var lat) ||
                 !double.TryParse(parts[1].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var lon))
                 return null;
-            return new Location(provider) { Latitude = lat, Longitude = lon, Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+            return new Location(provider) { Latitude = lat, Longitude = lon };
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Firebase.Messaging
     {
         public static FirebaseMessaging Instance { get; } = new FirebaseMessaging();
 
-        static string File_ => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "android", "fcm-topics.txt");
+        static string File_ => Path.Combine(Android.App.DeviceState.DataDir, "android", "fcm-topics.txt");
 
         internal static HashSet<string> Topics() =>
             File.Exists(File_) ? new HashSet<string>(File.ReadAllLines(File_).Where(l => l.Length > 0)) : new HashSet<string>();
@@ -61,7 +61,7 @@ namespace Firebase.Analytics
         public void LogEvent(string name, Bundle parameters)
         {
             var line = name + (parameters == null ? "" : " " + string.Join(" ", parameters.KeySet().Select(k => k + "=" + parameters.GetString(k))));
-            var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "android");
+            var dir = Path.Combine(Android.App.DeviceState.DataDir, "android");
             Directory.CreateDirectory(dir);
             File.AppendAllText(Path.Combine(dir, "analytics.log"), line + Environment.NewLine);
         }

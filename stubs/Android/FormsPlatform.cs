@@ -12,13 +12,11 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
         public static Context Context { get; private set; }
 
         public static void Init(Context activity, Bundle bundle)
         {
             Context = activity;
-            IsInitialized = true;
         }
     }
 }
@@ -103,7 +101,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public static IVisualElementRenderer CreateRendererWithContext(VisualElement element, Context context)
         {
-            _exports ??= global::Android.App.DeviceState.AppTypes().Select(t => t.Assembly).Distinct()
+            _exports ??= global::Android.App.DeviceState.AppAssemblies()
                 .SelectMany(a => a.GetCustomAttributes<ExportRendererAttribute>())
                 .GroupBy(a => a.HandlerType).ToDictionary(g => g.Key, g => g.Last().TargetType);
             for (var t = element.GetType(); t != null; t = t.BaseType)
@@ -148,7 +146,8 @@ namespace Xamarin.Forms.Platform.Android
                     if (e is VisualElement ve) { x += ve.X + ve.TranslationX; y += ve.Y + ve.TranslationY; }
                 double w = Element == null ? 0 : Element.Width > 0 ? Element.Width : Math.Max(0, Element.WidthRequest);
                 double h = Element == null ? 0 : Element.Height > 0 ? Element.Height : Math.Max(0, Element.HeightRequest);
-                return new global::Android.Graphics.Rect((int)(x * density), (int)(y * density), (int)((x + w) * density), (int)((y + h) * density));
+                int Px(double dp) => (int)Math.Round(dp * density);
+                return new global::Android.Graphics.Rect(Px(x), Px(y), Px(x + w), Px(y + h));
             }
         }
     }

@@ -6,11 +6,11 @@ using Android.OS;
 
 namespace Android.App
 {
-    public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4, Max = 5 }
-    public enum NotificationVisibility { Secret = -1, Private = 0, Public = 1 }
+    public enum NotificationImportance { Default = 3, High = 4 }
+    public enum NotificationVisibility { Private = 0, Public = 1 }
 
     [Flags]
-    public enum PendingIntentFlags { OneShot = 0x40000000, NoCreate = 0x20000000, CancelCurrent = 0x10000000, UpdateCurrent = 0x08000000, Immutable = 0x04000000 }
+    public enum PendingIntentFlags { OneShot = 0x40000000, Immutable = 0x04000000 }
 
     public class NotificationChannel
     {

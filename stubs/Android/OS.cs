@@ -13,7 +13,7 @@ namespace Android.OS
         public ICollection<string> KeySet() => _values.Keys;
     }
 
-    public enum BuildVersionCodes { M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30, S = 31, Tiramisu = 33, UpsideDownCake = 34 }
+    public enum BuildVersionCodes { S = 31, Tiramisu = 33, UpsideDownCake = 34 }
 
     public static class Build
     {
@@ -45,7 +45,6 @@ namespace Android.Net
 
         public string Host => Hierarchical?.Host;
         public string Path => Hierarchical?.AbsolutePath;
-        public string Query { get { var q = Hierarchical?.Query; return string.IsNullOrEmpty(q) ? null : q.TrimStart('?'); } }
 
         public override string ToString() => _text;
     }
@@ -57,7 +56,6 @@ namespace Android
     {
         public static class Permission
         {
-            public const string Internet = "android.permission.INTERNET";
             public const string AccessCoarseLocation = "android.permission.ACCESS_COARSE_LOCATION";
             public const string AccessFineLocation = "android.permission.ACCESS_FINE_LOCATION";
             public const string PostNotifications = "android.permission.POST_NOTIFICATIONS";

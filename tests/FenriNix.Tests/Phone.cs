@@ -86,6 +86,10 @@ namespace FenriNix.Tests
             return read.Result;
         }
 
+        public static void Shows(string screen, string text) => Xunit.Assert.True(screen.Contains(text), $"'{text}' is not on the screen:\n{screen}");
+
+        public static void Lacks(string screen, string text) => Xunit.Assert.False(screen.Contains(text), $"'{text}' is on the screen:\n{screen}");
+
         public void Dispose()
         {
             try

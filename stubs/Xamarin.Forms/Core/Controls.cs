@@ -316,6 +316,18 @@ namespace Xamarin.Forms
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         public double FontSize { get; set; }
         public event EventHandler<DateChangedEventArgs> DateSelected;
+
+        // The native date dialog: the next days within Minimum/MaximumDate as buttons.
+        internal override async void OnFocusRequested()
+        {
+            var first = DateTime.Today < MinimumDate ? MinimumDate.Date : DateTime.Today;
+            var days = Enumerable.Range(0, 14).Select(i => first.AddDays(i)).Where(d => d <= MaximumDate).ToList();
+            var buttons = days.Select(d => d.ToString("yyyy-MM-dd ddd", System.Globalization.CultureInfo.InvariantCulture)).Concat(new[] { "Cancel" }).ToArray();
+            var r = await TextScreen.ShowDialog("Select date", Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture), buttons);
+            int i = Array.IndexOf(buttons, r);
+            if (i >= 0 && i < days.Count) Date = days[i];
+            Unfocus();
+        }
     }
 
     public class BoxView : View
@@ -411,6 +423,11 @@ namespace Xamarin.Forms
         void Load()
         {
             if (Source is UrlWebViewSource u && !string.IsNullOrEmpty(u.Url)) { var url = u.Url; UiLoop.Post(() => SendNavigation(url)); }
+            else if (Source is HtmlWebViewSource h && h.Html != null)
+            {
+                var src = h;
+                UiLoop.Post(() => { if (Source == src) Navigated?.Invoke(this, new WebNavigatedEventArgs(WebNavigationEvent.NewPage, src, src.BaseUrl ?? "about:blank", WebNavigationResult.Success)); });
+            }
         }
 
         // Fires Navigating (cancellable) then Navigated for url; returns false if the app cancelled it.

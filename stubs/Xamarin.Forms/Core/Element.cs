@@ -169,7 +169,8 @@ namespace Xamarin.Forms
             set { resources = value; DynamicResources.Changed(); }
         }
 
-        public bool Focus() { IsFocused = true; Focused?.Invoke(this, new FocusEventArgs(this, true)); return true; }
+        public bool Focus() { IsFocused = true; Focused?.Invoke(this, new FocusEventArgs(this, true)); OnFocusRequested(); return true; }
+        internal virtual void OnFocusRequested() { }
         public void Unfocus() { IsFocused = false; Unfocused?.Invoke(this, new FocusEventArgs(this, false)); }
 
         protected virtual void OnSizeAllocated(double width, double height) { }

@@ -114,7 +114,7 @@ namespace Xamarin.Forms
             realized.Clear();
             foreach (var item in items)
             {
-                int i = old.FindIndex(x => ReferenceEquals(x.item, item) || (item != null && !(item is string) && item.GetType().IsValueType && item.Equals(x.item)));
+                int i = old.FindIndex(x => ReferenceEquals(x.item, item) || (item is string || item != null && item.GetType().IsValueType) && Equals(item, x.item));
                 Element view;
                 if (i >= 0) { view = old[i].view; old.RemoveAt(i); }
                 else
@@ -180,8 +180,9 @@ namespace Xamarin.Forms
         public static readonly BindableProperty IsPullToRefreshEnabledProperty = P.Of<ListView>("IsPullToRefreshEnabled", typeof(bool), false);
         public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Create("IsRefreshing", typeof(bool), typeof(ListView), false, BindingMode.TwoWay);
         public static readonly BindableProperty RefreshCommandProperty = P.Of<ListView>("RefreshCommand", typeof(ICommand));
-        public static readonly BindableProperty HeaderProperty = P.Of<ListView>("Header", typeof(object));
-        public static readonly BindableProperty FooterProperty = P.Of<ListView>("Footer", typeof(object));
+        public static readonly BindableProperty HeaderProperty = P.Of<ListView>("Header", typeof(object), null, Reparent);
+        public static readonly BindableProperty FooterProperty = P.Of<ListView>("Footer", typeof(object), null, Reparent);
+        internal static void Reparent(BindableObject b, object o, object n) { ((Element)b).RemoveChild(o as Element); ((Element)b).AddChild(n as Element); }
         public static readonly BindableProperty IsGroupingEnabledProperty = P.Of<ListView>("IsGroupingEnabled", typeof(bool), false);
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
@@ -247,7 +248,7 @@ namespace Xamarin.Forms
         public ItemsView() { realizer = new ItemsRealizer(this); }
         public static readonly BindableProperty ItemsSourceProperty = P.Of<ItemsView>("ItemsSource", typeof(IEnumerable));
         public static readonly BindableProperty ItemTemplateProperty = P.Of<ItemsView>("ItemTemplate", typeof(DataTemplate));
-        public static readonly BindableProperty EmptyViewProperty = P.Of<ItemsView>("EmptyView", typeof(object));
+        public static readonly BindableProperty EmptyViewProperty = P.Of<ItemsView>("EmptyView", typeof(object), null, ListView.Reparent);
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
         public object EmptyView { get => GetValue(EmptyViewProperty); set => SetValue(EmptyViewProperty, value); }

@@ -36,7 +36,7 @@ namespace Xamarin.Forms
                 mainPage = value;
                 if (value != null) AddChild(value);
                 OnPropertyChanged(nameof(MainPage));
-                UpdateVisible();
+                Refresh();
             }
         }
 
@@ -54,7 +54,7 @@ namespace Xamarin.Forms
         protected virtual void OnSleep() { }
         protected virtual void OnResume() { }
         protected virtual void OnAppLinkRequestReceived(Uri uri) { }
-        public void SendStart() => OnStart();
+        public void SendStart() { started = true; OnStart(); UpdateVisible(); }
         public void SendSleep() { OnSleep(); SavePropertiesAsync(); }
         public void SendResume() => OnResume();
         public void SendOnAppLinkRequestReceived(Uri uri) => OnAppLinkRequestReceived(uri);
@@ -64,7 +64,7 @@ namespace Xamarin.Forms
             modalStack.Add(page);
             AddChild(page);
             ModalPushed?.Invoke(this, new ModalPushedEventArgs(page));
-            UpdateVisible();
+            Refresh();
         }
 
         internal Page PopModal()
@@ -72,7 +72,7 @@ namespace Xamarin.Forms
             if (modalStack.Count == 0) return null;
             var p = modalStack[modalStack.Count - 1];
             modalStack.RemoveAt(modalStack.Count - 1);
-            UpdateVisible();
+            Refresh();
             RemoveChild(p);
             ModalPopped?.Invoke(this, new ModalPoppedEventArgs(p));
             return p;
@@ -102,7 +102,18 @@ namespace Xamarin.Forms
         }
 
         internal static int SuspendRefresh;
-        internal static void Refresh() { if (SuspendRefresh == 0) Current?.UpdateVisible(); }
+        bool started, refreshPosted;
+
+        // Before the app is started (SendStart) pages appear on the UI loop's next turn, as a phone shows them after launch.
+        internal static void Refresh()
+        {
+            var app = Current;
+            if (app == null || SuspendRefresh > 0) return;
+            if (app.started) { app.UpdateVisible(); return; }
+            if (app.refreshPosted) return;
+            app.refreshPosted = true;
+            UiLoop.Post(() => { app.refreshPosted = false; app.UpdateVisible(); });
+        }
 
         // Application.Properties, saved as JSON in the app-data folder on every change.
         sealed class PropertiesStore : Dictionary<string, object>, IDictionary<string, object>

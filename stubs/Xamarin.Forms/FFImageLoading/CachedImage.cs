@@ -30,6 +30,14 @@ namespace FFImageLoading.Args
         public Work.LoadingResult LoadingResult { get; }
     }
 
+    public class DownloadStartedEventArgs : EventArgs
+    {
+        public DownloadStartedEventArgs(string url) { Url = url; }
+        public string Url { get; }
+    }
+
+    public class FinishEventArgs : EventArgs { }
+
     public class ErrorEventArgs : EventArgs
     {
         public ErrorEventArgs(Exception exception) { Exception = exception; }
@@ -62,13 +70,20 @@ namespace FFImageLoading.Forms
         public bool IsLoading => false;
         public event EventHandler<Args.SuccessEventArgs> Success;
         public event EventHandler<Args.ErrorEventArgs> Error;
+        public event EventHandler<Args.DownloadStartedEventArgs> DownloadStarted;
+        public event EventHandler<Args.FinishEventArgs> Finish;
         public event EventHandler FileWriteFinished;
 
         // Images are not fetched: a set source counts as loaded (100x100) right after the current work.
         void Loaded(ImageSource source)
         {
             if (source == null || source.IsEmpty) return;
-            UiLoop.Post(() => Success?.Invoke(this, new Args.SuccessEventArgs(new Work.ImageInformation { OriginalWidth = 100, OriginalHeight = 100, CurrentWidth = 100, CurrentHeight = 100 }, Work.LoadingResult.Internet)));
+            UiLoop.Post(() =>
+            {
+                if (source is UriImageSource u) DownloadStarted?.Invoke(this, new Args.DownloadStartedEventArgs(u.Uri?.ToString()));
+                Success?.Invoke(this, new Args.SuccessEventArgs(new Work.ImageInformation { OriginalWidth = 100, OriginalHeight = 100, CurrentWidth = 100, CurrentHeight = 100 }, Work.LoadingResult.Internet));
+                Finish?.Invoke(this, new Args.FinishEventArgs());
+            });
         }
     }
 }

@@ -143,7 +143,7 @@ namespace Xamarin.Forms
         static bool Enabled(VisualElement v, ICommand cmd = null, object param = null)
         {
             for (Element e = v; e != null; e = e.Parent) if (e is VisualElement ve && !ve.IsEnabled) return false;
-            return cmd == null || cmd.CanExecute(param);
+            try { return cmd == null || cmd.CanExecute(param); } catch (Exception) { return true; }
         }
 
         static string ImageName(object source) => source switch
@@ -180,16 +180,20 @@ namespace Xamarin.Forms
                 case ListView lv:
                     if (lv.IsPullToRefreshEnabled) Add(depth, lv.IsRefreshing ? "(refreshing)" : "(refresh)", lv.Refresh, null, Enabled(lv));
                     bool sel = lv.HasSelectionHandlers;
+                    RenderExtra(lv.Header, depth);
                     foreach (var (item, cell) in lv.Realize())
                     {
                         var it = item;
                         RenderItem(cell, depth, sel ? () => { (cell as Cell)?.SendTapped(); (cell as TextCell)?.Command?.Execute((cell as TextCell).CommandParameter); lv.TapItem(it); } : (Action)null,
                             sel && Equals(lv.SelectedItem, item), true);
                     }
+                    RenderExtra(lv.Footer, depth);
                     return;
                 case SelectableItemsView cv:
                     bool csel = cv.HasSelectionHandlers;
-                    foreach (var (item, view) in cv.Realize())
+                    var cvItems = cv.Realize();
+                    if (cvItems.Count == 0) RenderExtra(cv.EmptyView, depth);
+                    foreach (var (item, view) in cvItems)
                     {
                         var it = item;
                         RenderItem(view, depth, csel ? () => cv.SelectedItem = it : (Action)null, csel && Equals(cv.SelectedItem, item), true);
@@ -233,6 +237,12 @@ namespace Xamarin.Forms
             foreach (var c in e.VisualChildren) { RenderElement(c, depth + 1); any = true; }
             if (!any && e is BindableObject bo)
                 foreach (var kv in bo.Extras.Where(x => x.Key.EndsWith("Text") && x.Value is string s && s.Length > 0)) Line(depth, (string)kv.Value);
+        }
+
+        static void RenderExtra(object o, int depth)
+        {
+            if (o is Element el) RenderElement(el, depth);
+            else if (o != null && o.ToString().Length > 0) Line(depth, o.ToString());
         }
 
         // One line for a tappable container or list item (its texts joined), then its own interactive children beneath.

@@ -179,6 +179,8 @@ namespace Xamarin.Forms.Xaml
                 var args = el.Attribute(X2009 + "TypeArguments")?.Value ?? el.Attribute(X2006 + "TypeArguments")?.Value;
                 if (args != null) type = type.MakeGenericType(args.Split(',').Select(a => ArgType(a, el)).ToArray());
             }
+            if (type != null && !el.HasElements && !string.IsNullOrWhiteSpace(el.Value) && (type.IsValueType || ContentProperty(type) == null) && !typeof(ResourceDictionary).IsAssignableFrom(type))
+                return ValueConverter.ConvertTo(el.Value.Trim(), type);
             object obj;
             if (type == null) { XamlLog.Warn("XAML: unknown element " + el.Name); obj = new XamlUnknownElement { TypeName = local }; }
             else if (type.IsAbstract) { XamlLog.Warn("XAML: abstract element " + type.Name); return null; }

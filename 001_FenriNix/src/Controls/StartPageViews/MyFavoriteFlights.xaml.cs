@@ -54,6 +54,7 @@ namespace FenriNix.Controls.StartPageViews
             callAirlineButton.SetBinding(Button.CommandParameterProperty, ".");
             callAirlineButton.SetBinding(Button.CommandProperty, nameof(FlightItemViewModel.CallAirlineCommand));
             callAirlineButton.SetBinding(Button.TextProperty, nameof(FlightItemViewModel.ContactAirline));
+            callAirlineButton.SetBinding(IsVisibleProperty, nameof(FlightItemViewModel.HasNegativeStatus));
 
             var departureHeaders = new StackLayout { Orientation = StackOrientation.Horizontal };
             departureHeaders.SetBinding(IsVisibleProperty, nameof(FlightItemViewModel.IsDeparting));

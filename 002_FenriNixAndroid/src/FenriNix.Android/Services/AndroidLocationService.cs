@@ -1,6 +1,7 @@
 using System;
 using Android.Content;
 using Android.Locations;
+using LocationManager = Android.Locations.LocationManager;
 using FenriNix.Services.Location;
 
 namespace FenriNix.Droid.Services

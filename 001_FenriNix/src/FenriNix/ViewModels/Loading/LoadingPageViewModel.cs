@@ -160,6 +160,7 @@ namespace FenriNix.ViewModels.Loading
 
 		void AirportSelectedManually()
 		{
+			Dispatcher.InvokeOnMainThread(() => _msgCenter?.UnSubscribe("AirportChanged", AirportSelectedManually));
 			_isChangingAirport = false;
 			GoToStartScreen();
 		}
