@@ -86,6 +86,16 @@ namespace FenriNix.Tests
             return read.Result;
         }
 
+        // A first start through the onboarding, allowing notifications and location, up to the start page.
+        public static Phone Onboarded(string apiUrl, string location = "59.65,17.93")
+        {
+            var phone = new Phone(apiUrl, location);
+            foreach (var tap in new[] { "Get started", "Allow notifications", "Allow", "Allow location", "Allow", "Start using the app" })
+                phone.Do("tap " + tap);
+            phone.WaitFor("Start*");
+            return phone;
+        }
+
         public static void Shows(string screen, string text) => Xunit.Assert.True(screen.Contains(text), $"'{text}' is not on the screen:\n{screen}");
 
         public static void Lacks(string screen, string text) => Xunit.Assert.False(screen.Contains(text), $"'{text}' is on the screen:\n{screen}");

@@ -46,14 +46,11 @@ namespace FenriNix.ViewModels.Flights
             ShowBackButton = true;
             RefreshFlightCommand = new DelegateCommand(async () => await OnAppearingAsync(null, true));
             AirportInfoCommand = new DelegateCommand(() => Flight?.ShowDestinationCommand.Execute());
-            CheckInCommand = new DelegateCommand(() => _deepLinkingService.NavigateTo(Flight?.GetCheckinUrl()));
         }
 
         public DelegateCommand RefreshFlightCommand { get; set; }
 
         public ICommand AirportInfoCommand { get; }
-
-        public DelegateCommand CheckInCommand { get; }
 
         public ObservableCollection<ToolbarItem> ToolBarItems { get; } = new ObservableCollection<ToolbarItem>();
 
@@ -147,6 +144,7 @@ namespace FenriNix.ViewModels.Flights
 
             await flight.LoadQueueTimes();
             await flight.LoadDestinationInfo();
+            RaisePropertyChanged(nameof(Flight));
         }
 
         public async Task ShowDestinationInfoAsync()

@@ -1,0 +1,70 @@
+using System;
+using Xunit;
+
+namespace FenriNix.Tests
+{
+    // Issue 8: the Android head: pushes, deep links, platform services and the web view renderer.
+    public class AndroidTests
+    {
+        [Fact]
+        public void APushOpensItsFlightWhenTapped()
+        {
+            using var server = new Server();
+            using var phone = Phone.Onboarded(server.Url);
+            var day = DateTime.UtcNow.ToString("yyyyMMdd");
+            var screen = phone.Do("push alert={\"title\":\"Gate change\",\"body\":\"SK1415 now at F34\",\"appurl\":\"talsario://flight/ARN_D_SK1415_" + day + "\"}");
+            Phone.Shows(screen, "[notification] Gate change / SK1415 now at F34");
+            screen = phone.WaitFor("Copenhagen", 5) + phone.Do("tap Gate change");
+            screen = phone.WaitFor("FlightDetailsPage");
+            Phone.Shows(screen, "SK1415");
+            Phone.Shows(screen, "Copenhagen");
+        }
+
+        [Fact]
+        public void BadPushesShowTheirFallbackNotifications()
+        {
+            using var server = new Server();
+            using var phone = Phone.Onboarded(server.Url);
+            phone.Do("tap Flights");
+            Phone.Shows(phone.Do("push alert=notjson"), "[notification] Failed to parse Alert object");
+            Phone.Shows(phone.Do("push foo=bar"), "[notification] Failed to parse push payload");
+            var screen = phone.Do("tap Failed to parse Alert object");
+            Phone.Shows(phone.WaitFor("Start*"), "Start*");
+        }
+
+        [Fact]
+        public void APinchPushOpensItsUrl()
+        {
+            using var server = new Server();
+            using var phone = Phone.Onboarded(server.Url);
+            phone.Do("push type=pinch url=https://www.talsario.com/en/news title=News");
+            var screen = phone.Do("tap News");
+            Phone.Shows(phone.WaitFor("[web] https://www.talsario.com/en/news"), "ViewWebContentPage");
+        }
+
+        [Fact]
+        public void OpenSettingsStartsTheAppDetailsActivity()
+        {
+            using var server = new Server();
+            using var phone = new Phone(server.Url, "59.65,17.93");
+            foreach (var tap in new[] { "Get started", "Allow notifications", "Deny", "Allow location", "Allow", "Start using the app" })
+                phone.Do("tap " + tap);
+            phone.WaitFor("Start*");
+            phone.Do("tap More");
+            phone.Do("tap Settings");
+            // The flight notifications switch, while the device has notifications off
+            Phone.Shows(phone.Do("tap 7"), "Open settings");
+            Phone.Shows(phone.Do("tap Open settings"), "[activity] android.settings.APPLICATION_DETAILS_SETTINGS package:se.talsario");
+        }
+
+        [Fact]
+        public void TheParkingPageLoadsTalsarioUrlsWithTheClientHeader()
+        {
+            using var server = new Server();
+            using var phone = Phone.Onboarded(server.Url);
+            var screen = phone.Do("tap Parking");
+            Phone.Shows(phone.WaitFor("TalsarioClient header"), "(TalsarioClient header)");
+            Phone.Lacks(phone.Screen, "(busy)");
+        }
+    }
+}
