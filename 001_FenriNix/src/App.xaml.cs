@@ -28,6 +28,7 @@ namespace FenriNix
                 CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = new CultureInfo(isEnglish ? "en" : "sv");
 
             var sl = ServiceLocator.Instance;
+            sl.TalsarioApi.SetLanguage(Globalization.Strings.Language);
             sl.CrashHandler.Start();
             VersionTracking.Track();
 

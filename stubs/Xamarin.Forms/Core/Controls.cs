@@ -212,7 +212,6 @@ namespace Xamarin.Forms
         public bool IsTextPredictionEnabled { get; set; }
         public TextTransform TextTransform { get; set; }
         public event EventHandler<TextChangedEventArgs> TextChanged;
-        internal virtual void SendCompleted0() { }
     }
 
     public class Entry : InputView
@@ -229,7 +228,6 @@ namespace Xamarin.Forms
         public ClearButtonVisibility ClearButtonVisibility { get; set; }
         public event EventHandler Completed;
         public void SendCompleted() { Completed?.Invoke(this, EventArgs.Empty); var c = ReturnCommand; if (c != null && c.CanExecute(ReturnCommandParameter)) c.Execute(ReturnCommandParameter); }
-        internal override void SendCompleted0() => SendCompleted();
     }
 
     public class Editor : InputView
@@ -237,7 +235,6 @@ namespace Xamarin.Forms
         public EditorAutoSizeOption AutoSize { get; set; }
         public event EventHandler Completed;
         public void SendCompleted() => Completed?.Invoke(this, EventArgs.Empty);
-        internal override void SendCompleted0() => SendCompleted();
     }
 
     public class SearchBar : InputView
@@ -257,7 +254,6 @@ namespace Xamarin.Forms
             if (c != null && c.CanExecute(p)) c.Execute(p);
             SearchButtonPressed?.Invoke(this, EventArgs.Empty);
         }
-        internal override void SendCompleted0() => OnSearchButtonPressed();
     }
 
     public class ToggledEventArgs : EventArgs

@@ -165,7 +165,7 @@ namespace Xamarin.Forms
                 case InputView iv:
                     string ph = iv.Placeholder ?? iv.GetType().Name.ToLowerInvariant();
                     Add(depth, "<" + ph + ">: " + (iv is Entry en && en.IsPassword ? new string('*', (iv.Text ?? "").Length) : iv.Text), () => iv.Focus(),
-                        s => { if (iv.IsReadOnly) return; iv.Text = s; iv.SendCompleted0(); }, Enabled(iv));
+                        s => { if (!iv.IsReadOnly) iv.Text = s; }, Enabled(iv));
                     return;
                 case Switch sw:
                     Add(depth, sw.IsToggled ? "(on)" : "(off)", () => sw.IsToggled = !sw.IsToggled, null, Enabled(sw));

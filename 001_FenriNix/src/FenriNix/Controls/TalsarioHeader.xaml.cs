@@ -120,6 +120,8 @@ namespace FenriNix.Controls
 
         async void OnBackClicked(object sender, EventArgs e)
         {
+            // Settings asks before it leaves unsaved changes
+            if (BindingContext is UserSettingsViewModel settings) { settings.OnBackTapped.Execute(); return; }
             var navigation = Shell.Current?.Navigation == null ? Application.Current.MainPage.Navigation : Shell.Current.Navigation;
             if (navigation.ModalStack.Count > 0)
                 await ServiceLocator.Instance.NavigationManager.PopModalAsync(true);

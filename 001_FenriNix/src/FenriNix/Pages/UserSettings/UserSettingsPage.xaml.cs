@@ -1,3 +1,4 @@
+using FenriNix.ViewModels;
 using Xamarin.Forms.Xaml;
 
 namespace FenriNix.Pages.UserSettings
@@ -8,6 +9,12 @@ namespace FenriNix.Pages.UserSettings
         public UserSettingsPage()
         {
             InitializeComponent();
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            ((UserSettingsViewModel)BindingContext).OnBackTapped.Execute();
+            return true;
         }
     }
 }
