@@ -58,6 +58,19 @@ namespace FenriNix.Tests
         }
 
         [Fact]
+        public void TheFavouriteAnimationFindsTheSwitchAndCountsTheFlight()
+        {
+            using var server = new Server();
+            using var phone = Phone.Onboarded(server.Url);
+            phone.Do("tap Flights");
+            phone.Do("tap Got it");
+            phone.Do("type 4 Kiru");
+            // the dot flies from the switch (LocationFetcher) to the counter, which then counts the flight
+            var screen = phone.Do("tap 9");
+            Assert.Matches(@"Saved flights\s+1\s", screen);
+        }
+
+        [Fact]
         public void TheParkingPageLoadsTalsarioUrlsWithTheClientHeader()
         {
             using var server = new Server();

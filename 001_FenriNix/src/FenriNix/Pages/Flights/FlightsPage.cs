@@ -174,7 +174,6 @@ namespace FenriNix.Pages.Flights
             }
             catch(Exception)
             {
-                MessagingCenter.Send<string>("App", "FavoritesAnimated");
                 AL.IsVisible = false;
             }
         }
