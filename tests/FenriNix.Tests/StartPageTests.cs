@@ -13,6 +13,7 @@ namespace FenriNix.Tests
             foreach (var card in new[] { "Stockholm Arlanda Airport", "Waiting times at security", "When should I be at the airport?",
                                          "You have not added any flights", "Parking  From SEK 109/day", "Shop tax free in terminal 5", "Roadworks on the road to Arlanda" })
                 Phone.Shows(phone.Screen, card);
+            Assert.Matches(@"T5  \d/5 .*Updated \d\d:\d\d", phone.Screen); // crowd levels per terminal
             Phone.Shows(phone.Do("tap (refresh)"), "Waiting times at security");
             phone.Do("tap 4");
             phone.Do("tap Landvetter");

@@ -86,6 +86,8 @@ namespace FenriNix.Pages.More
                 Text = Strings.Contact
             };
             contactLabel.SetDynamicResource(Label.TextColorProperty, "PetrolBlue");
+            // Hidden entry: the debug page with the push token
+            contactLabel.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => Shell.Current.Navigation.PushAsync(new Debug.DebugPage())) });
             content.Children.Add(contactLabel);
 
             var contactRow = new StackLayout { Orientation = StackOrientation.Horizontal };

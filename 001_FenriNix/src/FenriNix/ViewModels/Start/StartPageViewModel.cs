@@ -78,6 +78,10 @@ namespace FenriNix.ViewModels.Start
         /// Defines if the crowd levels cell should be displayed.
         /// </summary>
         public bool CrowdLevelsVisible { get => _crowdLevelsVisible; set => Set(ref _crowdLevelsVisible, value); }
+        private string _crowdLevelsText;
+        public string CrowdLevelsText { get => _crowdLevelsText; set => Set(ref _crowdLevelsText, value); }
+        private string _crowdLevelsUpdated;
+        public string CrowdLevelsUpdated { get => _crowdLevelsUpdated; set => Set(ref _crowdLevelsUpdated, value); }
         /// <summary>
         /// Defines that the slot advice cell should be displayed.
         /// </summary>
@@ -617,6 +621,19 @@ namespace FenriNix.ViewModels.Start
         private void SyncCrowdLevelState()
         {
             CrowdLevelsVisible = ViewModelLocator.Instance.CurrentAirportViewModel?.MobileSettings?.MobileFeatures?.CrowdLevelsEnabled ?? false;
+            if (CrowdLevelsVisible)
+                _ = LoadCrowdLevels();
+        }
+
+        private async Task LoadCrowdLevels()
+        {
+            var iata = ViewModelLocator.Instance.CurrentAirportViewModel.IATA;
+            await ServiceLocator.Instance.CrowdLevelsService.Refresh(iata);
+            var levels = new[] { "T2", "T3", "T4", "T5" }
+                .Select(terminal => (terminal, level: ServiceLocator.Instance.CrowdLevelsService.GetCrowdLevelsFor(iata, terminal)))
+                .Where(x => x.level.crowLevelMax > 0).ToList();
+            CrowdLevelsText = string.Join("\n", levels.Select(x => $"{x.terminal}  {x.level.crowdLevel}/{x.level.crowLevelMax}"));
+            CrowdLevelsUpdated = levels.Any() ? $"{Strings.Updated} {levels.Max(x => x.level.lastUpdated).ToTime()}" : "";
         }
 
         private void SyncSlotAdviceState()
