@@ -117,7 +117,7 @@ namespace TalsarioServer
             });
 
             // TalsarioWebApi.LoadTransportation: stations and the next departures between two stations from now (Swedish time).
-            // "null" stations: from the airport when isAtAirport, else towards it.
+            // "null" stations: from the airport when isAtAirport, else towards it. No departures: an empty result without stations.
             app.MapGet("/services/mobile/airport/gettransportation/{lang}/{transporterId}/{iata}/{atAirport}/{fromId}/{toId}/{lon}/{lat}",
                 (string lang, string transporterId, string iata, string atAirport, string fromId, string toId) =>
                 {
@@ -160,8 +160,8 @@ namespace TalsarioServer
                         {
                             ["TravelTime"] = travel,
                             ["DepartureTimes"] = Array(next.Select(t => (JsonNode)t)),
-                            ["FromStationId"] = from,
-                            ["ToStationId"] = to,
+                            ["FromStationId"] = next.Count == 0 ? null : from,
+                            ["ToStationId"] = next.Count == 0 ? null : to,
                             ["MinutesToNextDeparture"] = next.Count == 0 ? 0 : (int)Math.Ceiling((next[0] - now).TotalMinutes),
                             ["TraficStop"] = false,
                             ["CriticalMessages"] = Array(messages)

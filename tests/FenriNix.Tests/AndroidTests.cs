@@ -21,6 +21,18 @@ namespace FenriNix.Tests
         }
 
         [Fact]
+        public void DeepLinksReachTheirTabsAndPages()
+        {
+            using var server = new Server();
+            using var phone = Phone.Onboarded(server.Url);
+            Phone.Shows(phone.Do("open talsario://map"), "Map*");
+            Phone.Shows(phone.Do("open talsario://more"), "More*");
+            var screen = phone.Do("open talsario://importantinfo/true?newsGuid=a3c4e1f0-1b2d-4c5e-8f90-aa0000000001");
+            Phone.Shows(screen, "ImportantInfoPage");
+            Phone.Shows(screen, "Roadworks on the road to Arlanda");
+        }
+
+        [Fact]
         public void BadPushesShowTheirFallbackNotifications()
         {
             using var server = new Server();

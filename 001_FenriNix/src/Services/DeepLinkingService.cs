@@ -76,7 +76,7 @@ namespace FenriNix.Services
 
                     if(bool.TryParse(urgentInfo, out var urgent) && urgent)
                     {
-                        await _navigationService.PushModalAsync(KnownPage.ImportantInfo, true);
+                        await _navigationService.PushModalAsync(KnownPage.ImportantInfo, new NavigationParameters(uri.Query), true);
                     }                   
                     
                     break;
