@@ -14,20 +14,22 @@ namespace FenriNix.Tests
             using var server = new Server();
             using var phone = Phone.Onboarded(server.Url);
             phone.Do("tap More");
-            var screen = phone.Do("tap Food & drink");
-            Phone.Shows(screen, "Pier Bar & Kitchen");
+            phone.Do("tap Food & drink");
+            var screen = phone.WaitFor("Pier Bar & Kitchen");
             var search = "type " + Regex.Match(screen, @"\[(\d+)\] <Search>").Groups[1].Value + " ";
             // One character searches nothing: the code wants three or more
             screen = phone.Do(search + "S");
             Phone.Shows(screen, "Pier Bar & Kitchen");
             Phone.Shows(screen, "O'Learys");
-            screen = phone.Do(search + "Sus");
-            Phone.Shows(screen, "SkyCity Sushi");
+            phone.Do(search + "Sus");
+            screen = phone.WaitFor("SkyCity Sushi");
             Phone.Lacks(screen, "Pier Bar");
             phone.Do(search);
+            phone.WaitFor("O'Learys");
             phone.Do("tap All terminals");
             phone.Do("tap Terminal 5");
-            screen = phone.Do("tap Close");
+            phone.Do("tap Close");
+            screen = phone.WaitFor("Espresso House");
             Phone.Shows(screen, "Espresso House  Terminal 5  Before security");
             Phone.Lacks(screen, "O'Learys");
             screen = phone.Do("tap Espresso House");
@@ -44,18 +46,20 @@ namespace FenriNix.Tests
             using (var phone = Phone.Onboarded(server.Url))
             {
                 phone.Do("tap More");
-                Phone.Shows(phone.Do("tap Shopping"), "Arlanda Duty Free  Terminal 5  After security");
+                phone.Do("tap Shopping");
+                Phone.Shows(phone.WaitFor("Arlanda Duty Free"), "Arlanda Duty Free  Terminal 5  After security");
                 Phone.Shows(phone.Do("tap Kicks"), "Opening hours");
                 phone.Do("back");
                 phone.Do("back");
-                Phone.Shows(phone.Do("tap Service"), "Forex Bank  Terminal 5  Before security");
+                phone.Do("tap Service");
+                Phone.Shows(phone.WaitFor("Forex Bank"), "Forex Bank  Terminal 5  Before security");
             }
             using (var phone = Phone.Onboarded(server.Url, Kiruna))
             {
                 phone.Do("tap More");
-                var screen = phone.Do("tap Shopping");
+                phone.Do("tap Shopping");
+                var screen = phone.WaitFor("Kiruna Airport Shop");
                 Phone.Shows(screen, "SalesPointDetailsPage");
-                Phone.Shows(screen, "Kiruna Airport Shop");
                 Phone.Shows(screen, "Opens one hour before each departure");
             }
         }
@@ -68,25 +72,29 @@ namespace FenriNix.Tests
             phone.Do("tap More");
             Phone.Shows(phone.Do("tap Taxi"), "[web] https://www.talsario.com/en/arlanda/to-and-from/taxi?appcontext=1");
             phone.Do("back");
-            var screen = phone.Do("tap Train");
+            phone.Do("tap Train");
+            var screen = phone.WaitFor("Travel time");
             Phone.Shows(screen, "From  Arlanda Norra (T5)  To");
             Phone.Shows(screen, "Stockholm C");
             Phone.Shows(screen, "Travel time: 20 min");
             phone.Do("tap From");
-            screen = phone.Do("tap Stockholm C");
-            Phone.Shows(screen, "From  Stockholm C  To");
+            phone.Do("tap Stockholm C");
+            screen = phone.WaitFor("From  Stockholm C  To");
             Phone.Shows(screen, "Arlanda Norra (T5)");
             Phone.Shows(screen, "Departs in");
             // Flygbussarna runs no bus between terminal 2 and Kista
             phone.Do("back");
             phone.Do("tap Bus");
+            phone.WaitFor("Travel time");
             phone.Do("tap From");
             phone.Do("tap Arlanda Terminal 2");
+            phone.WaitFor("From  Arlanda Terminal 2  To");
             phone.Do("tap Stockholm Cityterminalen");
-            screen = phone.Do("tap Kista");
-            Phone.Shows(screen, "Refresh");
+            phone.Do("tap Kista");
+            screen = phone.WaitFor("Refresh");
             Phone.Lacks(screen, "Departs in");
-            Phone.Shows(phone.Do("tap Refresh"), "Departs in");
+            phone.Do("tap Refresh");
+            Phone.Shows(phone.WaitFor("Departs in"), "From  Arlanda Terminal 5  To");
         }
 
         [Fact]
@@ -111,8 +119,8 @@ namespace FenriNix.Tests
             Phone.Shows(screen, "ParkingPage");
             Phone.Shows(screen, "[web] https://parkering.talsario.se/en/arlanda?appcontext=1");
             phone.Do("tap Stockholm Arlanda Airport");
-            screen = phone.Do("tap Kiruna");
-            Phone.Shows(screen, "Kiruna Airport");
+            phone.Do("tap Kiruna");
+            screen = phone.WaitFor("Kiruna Airport");
             Phone.Lacks(screen, "] Parking");
         }
 
@@ -121,7 +129,8 @@ namespace FenriNix.Tests
         {
             using var server = new Server();
             using var phone = Phone.Onboarded(server.Url);
-            var screen = phone.Do("tap Map");
+            phone.Do("tap Map");
+            var screen = phone.WaitFor("] Parking");
             foreach (var map in new[] { "Terminal 2", "Terminal 4", "Terminal 5", "SkyCity", "Parking" })
                 Phone.Shows(screen, "] " + map);
             screen = phone.Do("tap Terminal 5");
