@@ -121,6 +121,7 @@ namespace FenriNix.Tests
             phone.Do("tap Stockholm Arlanda Airport");
             phone.Do("tap Kiruna");
             screen = phone.WaitFor("Kiruna Airport");
+            Phone.Shows(screen, "Start*");
             Phone.Lacks(screen, "] Parking");
         }
 
@@ -130,9 +131,10 @@ namespace FenriNix.Tests
             using var server = new Server();
             using var phone = Phone.Onboarded(server.Url);
             phone.Do("tap Map");
-            var screen = phone.WaitFor("] Parking");
-            foreach (var map in new[] { "Terminal 2", "Terminal 4", "Terminal 5", "SkyCity", "Parking" })
+            var screen = phone.WaitFor("] SkyCity");
+            foreach (var map in new[] { "Terminal 2", "Terminal 4", "Terminal 5", "SkyCity" })
                 Phone.Shows(screen, "] " + map);
+            Assert.Matches(@"\] Parking\r?\n", screen); // the parking map, besides the tab
             screen = phone.Do("tap Terminal 5");
             Phone.Shows(screen, "ShowMapPage - Terminal 5");
             Phone.Shows(screen, "(image https://www.talsario.se/globalassets/maps/arn/terminal-5.png)");
