@@ -94,7 +94,7 @@ namespace FenriNix.Tests
             screen = phone.WaitFor("Refresh");
             Phone.Lacks(screen, "Departs in");
             phone.Do("tap Refresh");
-            Phone.Shows(phone.WaitFor("Departs in"), "From  Arlanda Terminal 5  To");
+            Phone.Shows(phone.WaitFor("From  Arlanda Terminal 5  To"), "Departs in");
         }
 
         [Fact]

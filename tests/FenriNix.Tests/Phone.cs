@@ -58,9 +58,18 @@ namespace FenriNix.Tests
 
         public string Do(string command)
         {
+            Send(command);
+            // a page still loading shows a spinner: give it time, as a user would
+            for (int i = 0; i < 20 && (Screen.Contains("(busy)") || Screen.Contains("(refreshing)")); i++)
+                Send("wait 500");
+            return Screen;
+        }
+
+        void Send(string command)
+        {
             _process.StandardInput.WriteLine(command);
             _process.StandardInput.Flush();
-            return Screen = ReadScreen();
+            Screen = ReadScreen();
         }
 
         // Types commands until the screen shows the text (or gives up after a few waits).
