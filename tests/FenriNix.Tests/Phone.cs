@@ -105,6 +105,15 @@ namespace FenriNix.Tests
             return phone;
         }
 
+        // Closes the urgent announcement that opens by itself (again, if the start page was still loading when it was closed).
+        public string CloseAnnouncement()
+        {
+            WaitFor("== ImportantInfoPage");
+            for (int i = 0; i < 3 && Screen.Contains("== ImportantInfoPage"); i++)
+                Do("tap Close");
+            return Screen;
+        }
+
         public static void Shows(string screen, string text) => Xunit.Assert.True(screen.Contains(text), $"'{text}' is not on the screen:\n{screen}");
 
         public static void Lacks(string screen, string text) => Xunit.Assert.False(screen.Contains(text), $"'{text}' is on the screen:\n{screen}");

@@ -34,8 +34,7 @@ namespace FenriNix.Tests
             }
             using (var phone = new Phone(server.Url, Arlanda, data))
             {
-                phone.WaitFor("Reduced capacity");
-                Phone.Shows(phone.Do("tap Close"), "Gothenburg Landvetter Airport");
+                Phone.Shows(phone.CloseAnnouncement(), "Gothenburg Landvetter Airport");
                 OpenSettings(phone);
                 phone.Do("tap Gothenburg Landvetter Airport");
                 phone.Do("tap Choose by GPS");

@@ -17,8 +17,7 @@ namespace FenriNix.Tests
             Phone.Shows(phone.Do("tap (refresh)"), "Waiting times at security");
             phone.Do("tap 4");
             phone.Do("tap Landvetter");
-            phone.WaitFor("Reduced capacity");
-            var screen = phone.Do("tap Close");
+            var screen = phone.CloseAnnouncement();
             Phone.Shows(screen, "Gothenburg Landvetter Airport");
             Phone.Shows(screen, "The new security check");
             Phone.Lacks(screen, "Roadworks");

@@ -54,7 +54,7 @@ namespace FenriNix.Tests
             Onboard(phone, allowLocation: true);
             // Landvetter's urgent announcement opens by itself
             Phone.Shows(phone.WaitFor("Reduced capacity"), "ImportantInfoPage");
-            phone.Do("tap Close");
+            phone.CloseAnnouncement();
             var screen = phone.WaitFor("Start*");
             Phone.Shows(screen, "Landvetter");
             Phone.Shows(screen, "Flights");
@@ -72,13 +72,11 @@ namespace FenriNix.Tests
                 var screen = phone.WaitFor("Landvetter");
                 Phone.Lacks(screen, "Start*");
                 phone.Do("tap Landvetter");
-                phone.WaitFor("Reduced capacity");
-                Phone.Shows(phone.Do("tap Close"), "Landvetter");
+                Phone.Shows(phone.CloseAnnouncement(), "Landvetter");
             }
             using (var phone = new Phone(server.Url, dataHome: data))
             {
-                phone.WaitFor("Reduced capacity");
-                var screen = phone.Do("tap Close");
+                var screen = phone.CloseAnnouncement();
                 Phone.Lacks(screen, "Welcome");
                 Phone.Shows(screen, "Landvetter");
             }
