@@ -23,11 +23,10 @@ namespace FenriNix
         {
             InitializeComponent();
 
-            // The language chosen in the settings, applied before the services read it
-            if (Properties.TryGetValue("EnglishSelected", out var english) && bool.TryParse(english as string, out var isEnglish))
-                CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = new CultureInfo(isEnglish ? "en" : "sv");
-
+            // The language chosen in the settings, applied before the API is called
             var sl = ServiceLocator.Instance;
+            if (sl.AppSettings.EnglishSelected is bool isEnglish)
+                CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = new CultureInfo(isEnglish ? "en" : "sv");
             sl.TalsarioApi.SetLanguage(Globalization.Strings.Language);
             sl.CrashHandler.Start();
             VersionTracking.Track();

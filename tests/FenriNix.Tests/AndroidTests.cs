@@ -59,8 +59,7 @@ namespace FenriNix.Tests
         {
             using var server = new Server();
             using var phone = new Phone(server.Url, "59.65,17.93");
-            foreach (var tap in new[] { "Get started", "Allow notifications", "Deny", "Allow location", "Allow", "Start using the app" })
-                phone.Do("tap " + tap);
+            phone.Onboard(notifications: false);
             phone.WaitFor("Start*");
             phone.Do("tap More");
             phone.Do("tap Settings");

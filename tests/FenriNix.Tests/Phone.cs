@@ -95,12 +95,19 @@ namespace FenriNix.Tests
             return read.Result;
         }
 
+        // The four onboarding steps, answering the device's notification and location dialogs.
+        public string Onboard(bool notifications = true, bool location = true)
+        {
+            foreach (var tap in new[] { "Get started", "Allow notifications", notifications ? "Allow" : "Deny", "Allow location", location ? "Allow" : "Deny" })
+                Do("tap " + tap);
+            return Do("tap Start using the app");
+        }
+
         // A first start through the onboarding, allowing notifications and location, up to the start page.
         public static Phone Onboarded(string apiUrl, string location = "59.65,17.93")
         {
             var phone = new Phone(apiUrl, location);
-            foreach (var tap in new[] { "Get started", "Allow notifications", "Allow", "Allow location", "Allow", "Start using the app" })
-                phone.Do("tap " + tap);
+            phone.Onboard();
             phone.WaitFor("Start*");
             return phone;
         }

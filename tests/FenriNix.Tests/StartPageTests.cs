@@ -60,8 +60,7 @@ namespace FenriNix.Tests
         {
             using var server = new Server();
             using var phone = new Phone(server.Url);
-            foreach (var tap in new[] { "Get started", "Allow notifications", "Allow", "Allow location", "Deny", "Start using the app" })
-                phone.Do("tap " + tap);
+            phone.Onboard(location: false);
             phone.WaitFor("Kiruna");
             var screen = phone.Do("tap Kiruna");
             Phone.Shows(phone.WaitFor("Start*"), "Kiruna Airport");

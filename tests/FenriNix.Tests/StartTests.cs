@@ -8,16 +8,6 @@ namespace FenriNix.Tests
     {
         const string ClosedPort = "http://127.0.0.1:9";
 
-        static string Onboard(Phone phone, bool allowLocation)
-        {
-            phone.Do("tap Get started");
-            phone.Do("tap Allow notifications");
-            phone.Do("tap Allow");
-            phone.Do("tap Allow location");
-            phone.Do(allowLocation ? "tap Allow" : "tap Deny");
-            return phone.Do("tap Start using the app");
-        }
-
         [Fact]
         public void FirstStartShowsOnboardingAndItsNextStep()
         {
@@ -51,7 +41,7 @@ namespace FenriNix.Tests
         {
             using var server = new Server();
             using var phone = new Phone(server.Url, location: "57.66,12.28");
-            Onboard(phone, allowLocation: true);
+            phone.Onboard();
             // Landvetter's urgent announcement opens by itself
             Phone.Shows(phone.WaitFor("Reduced capacity"), "ImportantInfoPage");
             phone.CloseAnnouncement();
@@ -68,7 +58,7 @@ namespace FenriNix.Tests
             using (var phone = new Phone(server.Url, location: "59.65,17.93"))
             {
                 data = phone.DataHome;
-                Onboard(phone, allowLocation: false);
+                phone.Onboard(location: false);
                 var screen = phone.WaitFor("Landvetter");
                 Phone.Lacks(screen, "Start*");
                 phone.Do("tap Landvetter");
@@ -90,7 +80,7 @@ namespace FenriNix.Tests
             using (var phone = new Phone(server.Url, location: "59.65,17.93"))
             {
                 data = phone.DataHome;
-                Onboard(phone, allowLocation: true);
+                phone.Onboard();
                 Phone.Shows(phone.WaitFor("Start*"), "Arlanda");
             }
             using (var phone = new Phone(ClosedPort, dataHome: data))
@@ -103,7 +93,7 @@ namespace FenriNix.Tests
             using var server = new Server();
             server.Post("/_test/force-upgrade?on=1");
             using var phone = new Phone(server.Url);
-            Onboard(phone, allowLocation: false);
+            phone.Onboard(location: false);
             var screen = phone.WaitFor("Information");
             Phone.Shows(screen, "Information");
             screen = phone.Do("tap OK");
