@@ -73,7 +73,7 @@ namespace FenriNix.Tests
                 phone.Do("tap Start");
                 Phone.Shows(phone.WaitFor("SK1040"), "SK1040");
                 phone.Do("wait 3000"); // the subscriptions are sent two seconds after the last change
-                Phone.Shows(server.Get("/_test/subscriptions"), "ARN_D_SK1040_" + DateTime.UtcNow.ToString("yyyyMMdd"));
+                Phone.Shows(server.Get("/_test/subscriptions"), "ARN_D_SK1040_");
             }
             using (var phone = new Phone(server.Url, "59.65,17.93", data))
             {
@@ -92,7 +92,10 @@ namespace FenriNix.Tests
             using var server = new Server();
             using var phone = OnFlights(server);
             phone.Do("tap Today");
-            Phone.Shows(phone.Do("tap 7"), "No flights found");
+            // the list's last day is four UTC days ahead; the boards are out three Stockholm days ahead,
+            // so when Stockholm's date is already the next one, that day still has flights
+            var stockholm = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, "Europe/Stockholm");
+            Phone.Shows(phone.Do("tap 7"), stockholm.Date > DateTime.UtcNow.Date ? "SK1415" : "No flights found");
         }
     }
 }

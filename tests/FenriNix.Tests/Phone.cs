@@ -112,12 +112,17 @@ namespace FenriNix.Tests
             return phone;
         }
 
-        // Closes the urgent announcement that opens by itself (again, if the start page was still loading when it was closed).
+        // Closes the urgent announcement that opens by itself (again, if the start page was still loading when it was closed),
+        // until the start page shows its cards.
         public string CloseAnnouncement()
         {
             WaitFor("== ImportantInfoPage");
             for (int i = 0; i < 3 && Screen.Contains("== ImportantInfoPage"); i++)
+            {
                 Do("tap Close");
+                for (int j = 0; j < 20 && !Screen.Contains("My flights") && !Screen.Contains("== ImportantInfoPage"); j++)
+                    Do("wait 500");
+            }
             return Screen;
         }
 

@@ -10,11 +10,12 @@ namespace FenriNix.Tests
         {
             using var server = new Server();
             using var phone = Phone.Onboarded(server.Url);
-            foreach (var card in new[] { "Stockholm Arlanda Airport", "Waiting times at security", "When should I be at the airport?",
+            // the queue card, open ("Waiting times at security") or closed ("Waiting time at security  The security check is closed")
+            foreach (var card in new[] { "Stockholm Arlanda Airport", "Waiting time", "When should I be at the airport?",
                                          "You have not added any flights", "Parking  From SEK 109/day", "Shop tax free in terminal 5", "Roadworks on the road to Arlanda" })
                 Phone.Shows(phone.Screen, card);
             Assert.Matches(@"T5  \d/5 .*Updated \d\d:\d\d", phone.Screen); // crowd levels per terminal
-            Phone.Shows(phone.Do("tap (refresh)"), "Waiting times at security");
+            Phone.Shows(phone.Do("tap (refresh)"), "Waiting time");
             phone.Do("tap 4");
             phone.Do("tap Landvetter");
             var screen = phone.CloseAnnouncement();
@@ -44,6 +45,9 @@ namespace FenriNix.Tests
             using var server = new Server();
             using var phone = Phone.Onboarded(server.Url);
             phone.Do("tap Search for your flight");
+            // tomorrow in the date dialog: SK1044 (20:35) has not left then, whatever the hour
+            phone.Do("tap Today");
+            phone.Do("tap 2");
             // One character searches nothing: the code wants two or more
             Phone.Lacks(phone.Do("type 2 S"), "SK1044");
             var screen = phone.Do("type 2 SK1044");
