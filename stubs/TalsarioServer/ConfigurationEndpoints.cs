@@ -89,7 +89,7 @@ namespace TalsarioServer
                 return Results.Json(Array(list));
             });
 
-            // TalsarioWebApi.LoadTerminalMapsAsync: the maps when changed after timestamp (unix seconds), else an empty "no update" answer.
+            // TalsarioWebApi.LoadTerminalMapsAsync: the maps, and whether they changed after timestamp (unix seconds): the app keeps no copy of them.
             app.MapGet("/v2/MobileService.svc/{lang}/terminalmaps/{icao}/lastupdated/{timestamp}", (string lang, string icao, long timestamp) =>
             {
                 var airport = data.Airport(icao);
@@ -100,7 +100,7 @@ namespace TalsarioServer
                 bool news = timestamp < updated;
                 return Results.Json(new JsonObject
                 {
-                    ["TerminalMaps"] = news ? L(maps["terminals"], lang) : new JsonArray(),
+                    ["TerminalMaps"] = L(maps["terminals"], lang),
                     ["UpdateTime"] = updated,
                     ["DataNeedsToBeUpdated"] = news
                 });
@@ -117,7 +117,7 @@ namespace TalsarioServer
                 {
                     ["UpdateTime"] = updated,
                     ["DataNeedsToBeUpdated"] = news,
-                    ["ImageUrl"] = news ? Str(parking["ImageUrl"]) : null
+                    ["ImageUrl"] = Str(parking["ImageUrl"])
                 });
             });
         }

@@ -129,16 +129,29 @@ namespace FenriNix.Tests
         public void MapsListAndAMap()
         {
             using var server = new Server();
-            using var phone = Phone.Onboarded(server.Url);
-            phone.Do("tap Map");
-            var screen = phone.WaitFor("] SkyCity");
-            foreach (var map in new[] { "Terminal 2", "Terminal 4", "Terminal 5", "SkyCity" })
-                Phone.Shows(screen, "] " + map);
-            Assert.Matches(@"\] Parking\r?\n", screen); // the parking map, besides the tab
-            screen = phone.Do("tap Terminal 5");
-            Phone.Shows(screen, "ShowMapPage - Terminal 5");
-            Phone.Shows(screen, "(image https://www.talsario.se/globalassets/maps/arn/terminal-5.png)");
-            Phone.Shows(phone.Do("back"), "MapsPage");
+            string data;
+            using (var phone = Phone.Onboarded(server.Url))
+            {
+                data = phone.DataHome;
+                phone.Do("tap Map");
+                var screen = phone.WaitFor("] SkyCity");
+                foreach (var map in new[] { "Terminal 2", "Terminal 4", "Terminal 5", "SkyCity" })
+                    Phone.Shows(screen, "] " + map);
+                Assert.Matches(@"\] Parking\r?\n", screen); // the parking map, besides the tab
+                screen = phone.Do("tap Terminal 5");
+                Phone.Shows(screen, "ShowMapPage - Terminal 5");
+                Phone.Shows(screen, "(image https://www.talsario.se/globalassets/maps/arn/terminal-5.png)");
+                Phone.Shows(phone.Do("back"), "MapsPage");
+            }
+            // a later start, with the maps' timestamps stored, lists them again
+            using (var phone = new Phone(server.Url, "59.65,17.93", data))
+            {
+                phone.WaitFor("Start*");
+                phone.Do("tap Map");
+                var screen = phone.WaitFor("] SkyCity");
+                Phone.Shows(screen, "MapsPage");
+                Phone.Shows(screen, "] Terminal 5");
+            }
         }
     }
 }
