@@ -112,8 +112,8 @@ namespace FenriNix.ViewModels.SalesPoints
             // and it's the same Airport then there's no need to fetch any data again
             if (!(this.SalesPoints.Any() && this.spType == spType) || loadedAirportICAO != airport.ICAO)
             {
-                SearchForText = ""; // reset search field, and therefore also trigger search
                 this.spType = spType;
+                SearchForText = ""; // reset search field, and therefore also trigger search
                 LoadSalesPoints();
             }
 
