@@ -1,4 +1,5 @@
 using System;
+using TalsarioServer;
 using Xunit;
 
 namespace FenriNix.Tests
@@ -94,8 +95,7 @@ namespace FenriNix.Tests
             phone.Do("tap Today");
             // the list's last day is four UTC days ahead; the boards are out three Stockholm days ahead,
             // so when Stockholm's date is already the next one, that day still has flights
-            var stockholm = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, "Europe/Stockholm");
-            Phone.Shows(phone.Do("tap 7"), stockholm.Date > DateTime.UtcNow.Date ? "SK1415" : "No flights found");
+            Phone.Shows(phone.Do("tap 7"), SwedishTime.Today > DateTime.UtcNow.Date ? "SK1415" : "No flights found");
         }
     }
 }

@@ -73,9 +73,11 @@ namespace FenriNix.Tests
         }
 
         // Types commands until the screen shows the text (or gives up after a few waits).
-        public string WaitFor(string text, int tries = 20)
+        public string WaitFor(string text, int tries = 20) => WaitFor(screen => screen.Contains(text), tries);
+
+        string WaitFor(Func<string, bool> shown, int tries = 20)
         {
-            for (int i = 0; i < tries && !Screen.Contains(text); i++)
+            for (int i = 0; i < tries && !shown(Screen); i++)
                 Do("wait 500");
             return Screen;
         }
@@ -120,8 +122,7 @@ namespace FenriNix.Tests
             for (int i = 0; i < 3 && Screen.Contains("== ImportantInfoPage"); i++)
             {
                 Do("tap Close");
-                for (int j = 0; j < 20 && !Screen.Contains("My flights") && !Screen.Contains("== ImportantInfoPage"); j++)
-                    Do("wait 500");
+                WaitFor(screen => screen.Contains("My flights") || screen.Contains("== ImportantInfoPage"));
             }
             return Screen;
         }
