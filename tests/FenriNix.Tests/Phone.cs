@@ -75,7 +75,7 @@ namespace FenriNix.Tests
         // Types commands until the screen shows the text (or gives up after a few waits).
         public string WaitFor(string text, int tries = 20) => WaitFor(screen => screen.Contains(text), tries);
 
-        string WaitFor(Func<string, bool> shown, int tries = 20)
+        public string WaitFor(Func<string, bool> shown, int tries = 20)
         {
             for (int i = 0; i < tries && !shown(Screen); i++)
                 Do("wait 500");

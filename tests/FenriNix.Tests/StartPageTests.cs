@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace FenriNix.Tests
@@ -14,7 +15,8 @@ namespace FenriNix.Tests
             foreach (var card in new[] { "Stockholm Arlanda Airport", "Waiting time", "When should I be at the airport?",
                                          "You have not added any flights", "Parking  From SEK 109/day", "Shop tax free in terminal 5", "Roadworks on the road to Arlanda" })
                 Phone.Shows(phone.Screen, card);
-            Assert.Matches(@"T5  \d/5 .*Updated \d\d:\d\d", phone.Screen); // crowd levels per terminal
+            const string crowdLevels = @"T5  \d/5 .*Updated \d\d:\d\d"; // crowd levels per terminal
+            Assert.Matches(crowdLevels, phone.WaitFor(screen => Regex.IsMatch(screen, crowdLevels)));
             Phone.Shows(phone.Do("tap (refresh)"), "Waiting time");
             phone.Do("tap 4");
             phone.Do("tap Landvetter");
@@ -50,7 +52,8 @@ namespace FenriNix.Tests
             phone.Do("tap 2");
             // One character searches nothing: the code wants two or more
             Phone.Lacks(phone.Do("type 2 S"), "SK1044");
-            var screen = phone.Do("type 2 SK1044");
+            phone.Do("type 2 SK1044");
+            var screen = phone.WaitFor("Kiruna  SK1044");
             Phone.Shows(screen, "Kiruna  SK1044");
             screen = phone.Do("tap 3");
             Phone.Shows(screen, "We recommend that you pass the security check at");
