@@ -238,18 +238,36 @@ namespace Android.Locations
         public double Longitude { get; set; }
     }
 
-    // The GPS: the fix comes from FENRINIX_LOCATION=lat,lon; unset means no fix.
+    public interface ILocationListener
+    {
+        void OnLocationChanged(Location location);
+    }
+
+    // The GPS and the network position: the fix comes from FENRINIX_LOCATION=lat,lon; unset means no fix.
     public class LocationManager
     {
         public const string GpsProvider = "gps";
+        public const string NetworkProvider = "network";
+        readonly List<ILocationListener> _listeners = new List<ILocationListener>();
 
         public bool IsProviderEnabled(string provider) => true;
+
+        // A requested fix arrives on the main thread, as long as the listener is registered.
+        public void RequestLocationUpdates(string provider, long minTimeMs, float minDistanceM, ILocationListener listener)
+        {
+            var fix = GetLastKnownLocation(provider);
+            _listeners.Add(listener);
+            if (fix != null)
+                UiLoop.Post(() => { if (_listeners.Contains(listener)) listener.OnLocationChanged(fix); });
+        }
+
+        public void RemoveUpdates(ILocationListener listener) => _listeners.Remove(listener);
 
         public Location GetLastKnownLocation(string provider)
         {
             if (!Android.App.DeviceState.IsGranted(Android.Manifest.Permission.AccessFineLocation) &&
-                !Android.App.DeviceState.IsGranted(Android.Manifest.Permission.AccessCoarseLocation))
-                throw new UnauthorizedAccessException("SecurityException: the app lacks ACCESS_FINE_LOCATION / ACCESS_COARSE_LOCATION");
+                (provider == GpsProvider || !Android.App.DeviceState.IsGranted(Android.Manifest.Permission.AccessCoarseLocation)))
+                throw new UnauthorizedAccessException("SecurityException: the " + provider + " provider needs ACCESS_FINE_LOCATION" + (provider == GpsProvider ? "" : " or ACCESS_COARSE_LOCATION"));
             var parts = (Environment.GetEnvironmentVariable("FENRINIX_LOCATION") ?? "").Split(',');
             if (parts.Length != 2 ||
                 !double.TryParse(parts[0].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var lat) ||

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.OS (Bundle, Build), Android.Net.Uri, Android.Manifest, Android.Provider, Android.Runtime. Not the real SDK.
+// Stand-in for Mono.Android: Android.OS (Bundle, Build), Android.Net.Uri, Android.Manifest, Android.Provider, Android.Runtime, Java.Lang. Not the real SDK.
 using System;
 using System.Collections.Generic;
 
@@ -75,4 +75,12 @@ namespace Android.Runtime
 {
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute { }
+}
+
+namespace Java.Lang
+{
+    // The base of C# classes that implement Android (Java) interfaces.
+    public class Object
+    {
+    }
 }

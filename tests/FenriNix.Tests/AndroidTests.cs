@@ -27,6 +27,8 @@ namespace FenriNix.Tests
             using var phone = Phone.Onboarded(server.Url);
             Phone.Shows(phone.Do("open talsario://map"), "Map*");
             Phone.Shows(phone.Do("open talsario://more"), "More*");
+            // an info-screen link without its language still opens the info screen
+            Phone.Shows(phone.Do("open talsario://infoscreen?iata=ARN&id=1001"), "InfoScreenPage");
             var screen = phone.Do("open talsario://importantinfo/true?newsGuid=a3c4e1f0-1b2d-4c5e-8f90-aa0000000001");
             Phone.Shows(screen, "ImportantInfoPage");
             Phone.Shows(screen, "Roadworks on the road to Arlanda");

@@ -1,5 +1,3 @@
-using System;
-using TalsarioServer;
 using Xunit;
 
 namespace FenriNix.Tests
@@ -45,6 +43,17 @@ namespace FenriNix.Tests
             screen = phone.Do("tap Close");
             Phone.Shows(screen, "SK1415  Copenhagen");
             Phone.Lacks(screen, "SK1040");
+            // after the restaurants' filter (terminals and security sides), the flights' filter opens again with Terminal 5 kept
+            phone.Do("tap More");
+            phone.Do("tap Food & drink");
+            phone.Do("tap All terminals");
+            phone.Do("tap Close");
+            phone.Do("tap Flights");
+            phone.Do("tap Terminal 5");
+            phone.Do("tap Terminal 5");
+            phone.Do("tap Close");
+            phone.Do("tap Terminal 5");
+            Phone.Lacks(phone.Do("tap Close"), "SK1040");
         }
 
         [Fact]
@@ -79,11 +88,18 @@ namespace FenriNix.Tests
             using (var phone = new Phone(server.Url, "59.65,17.93", data))
             {
                 Phone.Shows(phone.WaitFor("SK1040"), "SK1040");
+                phone.Do("tap More");
+                phone.Do("tap Settings");
+                phone.Do("tap (off)");
+                phone.Do("tap Save");
                 phone.Do("tap Flights");
                 phone.Do("type 4 Kiru");
                 phone.Do("tap 9");
                 phone.Do("tap Start");
                 Phone.Lacks(phone.WaitFor("Add flight"), "SK1040");
+                phone.Do("wait 3000");
+                // with important information on, its tag alone stays registered when the last flight goes
+                Assert.EndsWith("\"Tags\":[\"ARN_EN\"]}]", server.Get("/_test/subscriptions"));
             }
         }
 
@@ -93,9 +109,9 @@ namespace FenriNix.Tests
             using var server = new Server();
             using var phone = OnFlights(server);
             phone.Do("tap Today");
-            // the list's last day is four UTC days ahead; the boards are out three Stockholm days ahead,
-            // so when Stockholm's date is already the next one, that day still has flights
-            Phone.Shows(phone.Do("tap 7"), SwedishTime.Today > DateTime.UtcNow.Date ? "SK1415" : "No flights found");
+            // the list's last day is four Stockholm days ahead; the boards are out three Stockholm days ahead,
+            // also in the hour after Stockholm's midnight, when the UTC date is still the day before
+            Phone.Shows(phone.Do("tap 7"), "No flights found");
         }
     }
 }

@@ -95,6 +95,14 @@ namespace FenriNix.Tests
             Phone.Lacks(screen, "Departs in");
             phone.Do("tap Refresh");
             Phone.Shows(phone.WaitFor("From  Arlanda Terminal 5  To"), "Departs in");
+            // away from the airport, the departures are asked for where the phone is
+            using (var away = Phone.Onboarded(server.Url, "59.33,18.06"))
+            {
+                away.Do("tap More");
+                away.Do("tap Train");
+                away.WaitFor("Travel time");
+            }
+            Assert.Contains("/arlandaexpress/ARN/false/null/null/18.06/59.33", server.Get("/_test/requests"));
         }
 
         [Fact]

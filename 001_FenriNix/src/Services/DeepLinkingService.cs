@@ -40,7 +40,7 @@ namespace FenriNix.Services
                         var navParams = new NavigationParameters();
                         navParams.Add("url", uri);
                         _analyticsRecorder.RecordDeepLink(uri.ToString(CultureInfo.InvariantCulture));
-                        _navigationService.PushAsync(KnownPage.ViewWebContent, navParams, true);
+                        await _navigationService.PushAsync(KnownPage.ViewWebContent, navParams, true);
                         break;
                     default:
                         _analyticsRecorder.RecordDeepLink(uri.ToString(CultureInfo.InvariantCulture));
@@ -91,7 +91,9 @@ namespace FenriNix.Services
                         return;
 
                     _analyticsRecorder.RecordPushNotificationDeepLink(uri.ToString());
-                    var flightDate = DateTime.ParseExact(flightParts[3], "yyyyMMdd", CultureInfo.InvariantCulture).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+                    if (!DateTime.TryParseExact(flightParts[3], "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var flightDay))
+                        return;
+                    var flightDate = flightDay.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 
                     var queryParams = new NavigationParameters();
                     var flightsType = flightParts[1].ToUpper(CultureInfo.InvariantCulture) == "A" ? FlightsType.Arrival : FlightsType.Departure;
@@ -112,9 +114,9 @@ namespace FenriNix.Services
                     await _navigationService.GoToAsync(KnownPage.Parking, false);
                     break;
                 case "infoscreen":
-                    var iata = queryData["iata"];
-                    var id = queryData["id"];
-                    var lang = queryData["lang"];
+                    queryData.TryGetValue("iata", out var iata);
+                    queryData.TryGetValue("id", out var id);
+                    queryData.TryGetValue("lang", out var lang);
                     {
                         var navParams = new NavigationParameters();
                         navParams.Add("iata", iata);
@@ -154,7 +156,7 @@ namespace FenriNix.Services
                 var keyValue = part.Split(new [] { '=' });
                 if(keyValue.Length == 2)
                 {
-                    result.Add(keyValue[0], keyValue[1]);
+                    result[keyValue[0]] = keyValue[1];
                 }
             }
 

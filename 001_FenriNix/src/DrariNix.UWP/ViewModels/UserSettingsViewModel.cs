@@ -80,11 +80,11 @@ namespace FenriNix.ViewModels
             ThemeSelectedCommand = new DelegateCommand(ThemeSelected);
         }
 
-        private void OpenDisclaimer(string contactType)
+        private async void OpenDisclaimer(string contactType)
         {
             try
             {
-                OpenDisclaimer();
+                await OpenDisclaimer();
             }
             catch (Exception ex)
             {
@@ -364,7 +364,7 @@ namespace FenriNix.ViewModels
             else
             {
                 ImportantInfoNotifications = _initialImportantInfoSetting = true;
-                FlightNotifications = true;
+                FlightNotifications = _initialFlightNotifications = true;
             }
 
             // Theme

@@ -84,7 +84,7 @@ namespace FenriNix.Extensions
         public static string ToTimeAndShortDate(this DateTime? date, bool swedishFormatting)
         {
             if (swedishFormatting)
-                return date.HasValue ? date.Value.ToString("HH:mm  d MMM", CultureInfo.InvariantCulture) : "";
+                return date.HasValue ? date.Value.ToString("HH:mm  d MMM", new CultureInfo("sv-SE")) : "";
             else
             {
                 return date.HasValue ? date.Value.ToString("HH:mm  d MMM", new CultureInfo("en-GB")) : "";
@@ -143,7 +143,7 @@ namespace FenriNix.Extensions
                 year = date.ToString("yyyy") + " ";
 
             //Today
-            if (date.DayOfYear == DateTime.Today.DayOfYear)
+            if (date.Date == DateTime.Today)
                 return Strings.Today + " " + monthDayFormat.TrimEnd(new[] { '.', ',', ' ' });
             //31 maj 2020 08:45
             if (showDay) 

@@ -116,7 +116,7 @@ namespace FenriNix.Services
         {
             // check if cached data is still valid
             bool localCacheAvailable = UseCachedData(type);
-            if (useCache && localCacheAvailable)
+            if (useCache && localCacheAvailable && _flightsDate[type] == searchDate.Date)
             {
                 var cache = _flights[type];
                 return cache.ToArray();

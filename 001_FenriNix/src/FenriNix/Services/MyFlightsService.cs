@@ -148,7 +148,7 @@ namespace FenriNix.Services
             foreach (var flight in flightsCopy)
             {
                 var scheduled = GetScheduledSwedenFromFlight(flight);
-                if (scheduled.Date < DateTime.UtcNow.Date)
+                if (scheduled.Date < DateTime.UtcNow.ToSwedishDateTime().Date)
                     continue;
 
                 newFlightsList.Add(flight);
@@ -177,7 +177,7 @@ namespace FenriNix.Services
                 try
                 {
                     var scheduledTime = GetScheduledSwedenFromFlight(f);
-                    if (scheduledTime.Date < DateTime.UtcNow.Date)
+                    if (scheduledTime.Date < DateTime.UtcNow.ToSwedishDateTime().Date)
                     {
                         // ignore old flights
                         continue;
@@ -350,7 +350,7 @@ namespace FenriNix.Services
             _lastTagsSubscription = allTags;
             try
             {
-                SaveFlights();
+                await SaveFlights();
             }
             catch (Exception error)
             {
@@ -361,7 +361,7 @@ namespace FenriNix.Services
             {
                 await _pushNotificationService.UnregisterAllNotifications();
 
-                bool register = flightTags != null && flightTags.Any();
+                bool register = flightTags != null && (flightTags.Any() || ViewModelLocator.Instance.UserSettingsViewModel.ImportantInfoNotifications);
                 if (register)
                 {
                     // clear out all flight tags (and only leave the important ones)
@@ -406,18 +406,24 @@ namespace FenriNix.Services
 
         private void ResetBulkUpdateTimer()
         {
-            if (_bulkUpdatePendingTimer == null)
+            lock (FlightsLockObj)
             {
-                _bulkUpdatePendingTimer = new Timer(BulkUpdateTimerElapsed);
-            }
+                if (_bulkUpdatePendingTimer == null)
+                {
+                    _bulkUpdatePendingTimer = new Timer(BulkUpdateTimerElapsed);
+                }
 
-            _bulkUpdatePendingTimer.Change(TimeSpan.FromSeconds(2), TimeSpan.FromMilliseconds(-1));
+                _bulkUpdatePendingTimer.Change(TimeSpan.FromSeconds(2), TimeSpan.FromMilliseconds(-1));
+            }
         }
 
         private void StopBulkUpdateTimer()
         {
-            _bulkUpdatePendingTimer?.Dispose();
-            _bulkUpdatePendingTimer = null;
+            lock (FlightsLockObj)
+            {
+                _bulkUpdatePendingTimer?.Dispose();
+                _bulkUpdatePendingTimer = null;
+            }
         }
 
         private void BulkUpdateTimerElapsed(object state)

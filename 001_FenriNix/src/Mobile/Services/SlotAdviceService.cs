@@ -60,6 +60,15 @@ namespace FenriNix.Services
                     retVal.Add(new SlotAdviceItemViewModel(flight, airportIata));
                 }
 
+                // what was typed while this search ran is searched now, and its flights are the answer
+                var pendingSearch = SearchStringMemory;
+                SearchStringMemory = null;
+                if (pendingSearch != null && pendingSearch != searchString)
+                {
+                    IsSearching = false;
+                    return await GetSlotAdviceFlights(airportIata, date, lang, pendingSearch);
+                }
+
                 return retVal;
             }
             finally

@@ -79,6 +79,7 @@ namespace FenriNix.Pages.Flights
                 {
                     Device.InvokeOnMainThreadAsync(() =>
                     {
+                        ToolbarItems.Clear();
                         foreach (var item in vm.ToolBarItems)
                         {
                             ToolbarItems.Add(item);

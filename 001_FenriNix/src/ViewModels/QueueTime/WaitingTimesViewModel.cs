@@ -43,9 +43,10 @@ namespace FenriNix.ViewModels.Start
                 return;
             IsLoading = true;
             Items.Clear();
+            var iata = ViewModelLocator.Instance.CurrentAirportViewModel.IATA;
             try
             {
-                var data = await _queueTimeService.LoadForAirport(ViewModelLocator.Instance.CurrentAirportViewModel.IATA, invalidateCache);
+                var data = await _queueTimeService.LoadForAirport(iata, invalidateCache);
                 if (data != null)
                 {
                     if (!data.QueueTimesDisabled)
@@ -75,6 +76,9 @@ namespace FenriNix.ViewModels.Start
             }
             ApplyRows();
             IsLoading = false;
+            // the airport changed while this load ran: load the new airport's queues
+            if (iata != ViewModelLocator.Instance.CurrentAirportViewModel.IATA)
+                await LoadData(true);
         }
 
         void ApplyRows()

@@ -30,7 +30,7 @@ namespace FenriNix.ViewModels.SalesPoints
         public string SalePointListImage => SalesPoint.AppImgUrl;
         public string Description => SalesPoint.Description;
         public string PhotoImageUrl => SalesPoint.PhotoImgURL;
-        public bool IsBeforeSecurity => SalesPoint.Location.BeforeSecurity;
+        public bool IsBeforeSecurity => SalesPoint.Location?.BeforeSecurity ?? false;
 
         public string CategoriesString
         {

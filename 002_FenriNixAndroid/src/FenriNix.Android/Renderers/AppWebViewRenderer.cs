@@ -25,6 +25,9 @@ namespace FenriNix.Droid
         {
             base.OnElementChanged(e);
 
+            if (e.NewElement == null)
+                return;
+
             if (e.NewElement.GetType() == typeof(AppWebView))
             {
                 Control.SetWebViewClient(new MyWebViewClient(((AppWebView)e.NewElement).LoadedCommand));

@@ -1,12 +1,16 @@
 using System;
+using Android;
 using Android.Content;
+using Android.Content.PM;
 using Android.Locations;
+using AndroidX.Core.Content;
 using LocationManager = Android.Locations.LocationManager;
 using FenriNix.Services.Location;
 
 namespace FenriNix.Droid.Services
 {
-    // Location from the device's GPS: the last known fix, or "not found" when no fix arrives within the timeout.
+    // Location from the device's GPS (the network with approximate location only): the last known fix, else a new one
+    // asked for, or "not found" when no fix arrives within the timeout.
     public class AndroidLocationService : ILocationService
     {
         readonly Context _context;
@@ -44,8 +48,13 @@ namespace FenriNix.Droid.Services
             var session = ++_session;
             _running = true;
 
-            var location = locationManager.IsProviderEnabled(LocationManager.GpsProvider)
-                ? locationManager.GetLastKnownLocation(LocationManager.GpsProvider)
+            // reading the GPS needs fine location; coarse location alone reads the network's position
+            var provider = ContextCompat.CheckSelfPermission(_context, Manifest.Permission.AccessFineLocation) == Permission.Granted
+                ? LocationManager.GpsProvider
+                : LocationManager.NetworkProvider;
+
+            var location = locationManager.IsProviderEnabled(provider)
+                ? locationManager.GetLastKnownLocation(provider)
                 : null;
 
             if (location != null)
@@ -55,9 +64,15 @@ namespace FenriNix.Droid.Services
             }
             else
             {
+                var listener = new FixListener(fix => Report(session, new LocationChangedHandlerArgs(fix.Longitude, fix.Latitude, LocationStatus.Found)));
+                if (locationManager.IsProviderEnabled(provider))
+                    locationManager.RequestLocationUpdates(provider, 0, 0, listener);
+
                 Xamarin.Forms.Device.StartTimer(TimeSpan.FromMilliseconds(Math.Max(0, timeOutInMilliseconds)), () =>
                 {
-                    Report(session, new LocationChangedHandlerArgs(0, 0, LocationStatus.NotFound));
+                    locationManager.RemoveUpdates(listener);
+                    if (!listener.HasFix)
+                        Report(session, new LocationChangedHandlerArgs(0, 0, LocationStatus.NotFound));
                     return false;
                 });
             }
@@ -75,6 +90,27 @@ namespace FenriNix.Droid.Services
             if (!_running || session != _session)
                 return;
             LocationChanged?.Invoke(this, args);
+        }
+
+        // The first fix that the provider sends after it was asked.
+        sealed class FixListener : Java.Lang.Object, ILocationListener
+        {
+            readonly Action<Location> _onFix;
+
+            public FixListener(Action<Location> onFix)
+            {
+                _onFix = onFix;
+            }
+
+            public bool HasFix { get; private set; }
+
+            public void OnLocationChanged(Location location)
+            {
+                if (HasFix || location == null)
+                    return;
+                HasFix = true;
+                _onFix(location);
+            }
         }
     }
 }

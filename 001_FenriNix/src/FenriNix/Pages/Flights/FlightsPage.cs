@@ -46,7 +46,7 @@ namespace FenriNix.Pages.Flights
                         hasAltered = false;
                     }
 
-                    return true;
+                    return myGrid.IsVisible;
 
                 });
             }

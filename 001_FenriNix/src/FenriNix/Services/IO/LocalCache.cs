@@ -62,7 +62,7 @@ namespace FenriNix.Services.IO
                 return WriteFileAsync(filename, jsonData);
             }
 
-            return null;
+            return Task.CompletedTask;
         }
 
         public async Task<T> ReadJsonFileAsync<T>(string filename)

@@ -42,9 +42,10 @@ namespace FenriNix.Services.Navigation
             }
             Page p = await (Shell.Current?.Navigation == null ? Application.Current.MainPage.Navigation.PopAsync(animate) : Shell.Current.Navigation.PopAsync(animate));
 
-            INavigationAware vm = p.BindingContext as INavigationAware;
+            INavigationAware vm = p?.BindingContext as INavigationAware;
             vm?.OnNavigatedFrom(new NavigationParameters());
-            p.BindingContext = null;
+            if (p != null)
+                p.BindingContext = null;
 
             return p;
         }

@@ -142,7 +142,7 @@ namespace FenriNix.ViewModels.Flights
             ga.RecordTapOrClick("CallAirline", "");
             if (await Launcher.CanOpenAsync(new Uri("Tel:")))
             {
-                await Launcher.OpenAsync(new Uri("Tel:" + _flight.epiAirline.Contact.PhoneNumber));
+                await Launcher.OpenAsync(new Uri("Tel:" + _flight.epiAirline?.Contact?.PhoneNumber));
             }
         }
 
@@ -686,7 +686,7 @@ namespace FenriNix.ViewModels.Flights
         /// <value>The airport short name.</value>
         public string FromAirportShortName
         {
-            get { return _flight.flightLegIdentifier.arrivalAirportIata; }
+            get { return _flight.flightLegIdentifier.departureAirportIata; }
         }
 
         /// <summary>
@@ -695,7 +695,7 @@ namespace FenriNix.ViewModels.Flights
         /// <value>The airport short name.</value>
         public string ToAirportShortName
         {
-            get { return _flight.flightLegIdentifier.departureAirportIata; }
+            get { return _flight.flightLegIdentifier.arrivalAirportIata; }
         }
 
         /// <summary>
@@ -878,7 +878,7 @@ namespace FenriNix.ViewModels.Flights
         /// <value>The time before bag belt has bags.</value>
         public string TimeToBag
         {
-            get { return _flight.baggage.estimatedFirstBagUtc; }
+            get { return _flight.baggage?.estimatedFirstBagUtc; }
         }
 
         /// <summary>

@@ -357,7 +357,7 @@ namespace FenriNix.ViewModels.Flights
                 SearchDate = _dateTimeShim.Now;
                 SearchDateText = Strings.Today;
             }
-            else if (SearchDate.Date == DateTime.Today)
+            else if (SearchDate.Date == _dateTimeShim.Now.Date)
                 SearchDateText = Strings.Today;
         }
 
@@ -473,6 +473,7 @@ namespace FenriNix.ViewModels.Flights
 
             IsBusy = true;
             _loadingDataForType = _flightType;
+            var loadingType = _flightType;
 
             var searchDate = SearchDate;
             var useCachedDate = UseCachedData();
@@ -492,7 +493,9 @@ namespace FenriNix.ViewModels.Flights
                     // We need to provide a dispatcher because this is a background thread and we want to modify the UI
                     Dispatcher.InvokeOnMainThread(() =>
                     {
-                        FlightsDataLoaded(res);
+                        // a load for the other list type, left behind by a switch, is dropped
+                        if (loadingType == _flightType)
+                            FlightsDataLoaded(res);
                     });
                 }
                 catch (Exception e)
@@ -600,7 +603,7 @@ namespace FenriNix.ViewModels.Flights
             Dates.Clear();
             for (int i = -1; i < 6; i++)
             {
-                DateTime date = DateTime.UtcNow;
+                DateTime date = _dateTimeShim.Now;
                 date = date.AddDays(i);
                 string date1 = date.ToString("yyyy'-'MM'-'dd");
                 Dates.Add(date1);
@@ -652,7 +655,7 @@ namespace FenriNix.ViewModels.Flights
             SearchDateText = pvm.SelectedListItem.Text;
             _flightService.LastUpdated[FlightsType.Departure] = _dateTimeShim.Now.AddDays(-1);
             _flightService.LastUpdated[FlightsType.Arrival] = _dateTimeShim.Now.AddDays(-1);
-            IsShowingPicker = true;
+            IsShowingPicker = false;
             LoadFlights();
 
         }

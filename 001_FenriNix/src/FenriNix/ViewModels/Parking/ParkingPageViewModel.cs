@@ -89,7 +89,10 @@ namespace FenriNix.ViewModels.Parking
             // WebView takes too long to get visible so it's not loaded until the page appears.
             // HasLoadedWebView ensures it loads only the first time it appears
             if (_hasLoadedWebView)
+            {
+                IsBusy = false;
                 return;
+            }
 
             _hasLoadedWebView = true;
             WebViewVisible = false;

@@ -422,17 +422,22 @@ namespace FenriNix.ViewModels.Start
                 ServiceLocator.Instance.CrashHandler.ReportError("Failed to refresh subscribed flights", error);
             }
 
-            foreach (var flight in newFlights)
-                await flight.LoadQueueTimes();
-
-            lock (myFlightsLock)
+            try
             {
-                MyFlights.Clear();
-                MyFlights = newFlights;
-                RaisePropertyChanged(nameof(MyFlights));
-            }
+                foreach (var flight in newFlights)
+                    await flight.LoadQueueTimes();
 
-            _isLoadingMyFlights = false;
+                lock (myFlightsLock)
+                {
+                    MyFlights.Clear();
+                    MyFlights = newFlights;
+                    RaisePropertyChanged(nameof(MyFlights));
+                }
+            }
+            finally
+            {
+                _isLoadingMyFlights = false;
+            }
         }
 
 
@@ -554,7 +559,7 @@ namespace FenriNix.ViewModels.Start
 
         public async Task<bool> LoadFlightListBySearchInput()
         {
-            flights = await ServiceLocator.Instance.TalsarioApi.GetSlotAdviceFlightsBySearchInput("ARN", SlotAdviceDate,Strings.Language, SearchFlightInput);
+            flights = await ServiceLocator.Instance.TalsarioApi.GetSlotAdviceFlightsBySearchInput(ViewModelLocator.Instance.CurrentAirportViewModel.IATA, SlotAdviceDate,Strings.Language, SearchFlightInput);
             return flights != null;
         }
 

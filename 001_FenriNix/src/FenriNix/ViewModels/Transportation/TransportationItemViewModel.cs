@@ -76,7 +76,7 @@ namespace FenriNix.ViewModels.Transportation
         public string CriticalMessage
         {
             get { return _criticalMessage; }
-            set { SetProperty(ref _criticalMessage, value); }
+            set { if (SetProperty(ref _criticalMessage, value)) RaisePropertyChanged(nameof(HasCriticalMessage)); }
         }
 
         public bool HasCriticalMessage => !string.IsNullOrEmpty(CriticalMessage);
@@ -85,7 +85,7 @@ namespace FenriNix.ViewModels.Transportation
         {
             get
             {
-                if (TransportationData == null || !TransportationData.Response.DepartureTimes.Any())
+                if (TransportationData?.Response == null || !TransportationData.Response.DepartureTimes.Any())
                     return "";
 
                 var timeToLeave = TransportationData == null ? new System.TimeSpan(0) : (TransportationData.Response.DepartureTimes[0] - System.DateTime.Now.ToSwedishDateTime());
@@ -109,7 +109,7 @@ namespace FenriNix.ViewModels.Transportation
         {
             get
             {
-                if (TransportationData == null || !TransportationData.Response.DepartureTimes.Any())
+                if (TransportationData?.Response == null || !TransportationData.Response.DepartureTimes.Any())
                     return "";
 
                 return TransportationData?.Response.DepartureTimes[0].ToTime();
@@ -140,7 +140,7 @@ namespace FenriNix.ViewModels.Transportation
             get
             {
                 string s = "";
-                if (TransportationData?.Response.DepartureTimes.Count > 1)
+                if (TransportationData?.Response?.DepartureTimes.Count > 1)
                 {
                     for (int i = 1; i < TransportationData.Response.DepartureTimes.Count && i < 3; i++)
                     {
@@ -238,8 +238,8 @@ namespace FenriNix.ViewModels.Transportation
         {
             FromStations.Clear();
             ToStations.Clear();
-            SelectedFromStationId = null;
-            SelectedToStationId = null;
+            SelectedFromStationId = string.Empty;
+            SelectedToStationId = string.Empty;
             SearchingFromAirport = false;
             CriticalMessage = string.Empty;
         }

@@ -59,6 +59,7 @@ namespace FenriNix.ViewModels.Terminals
 
             if (_currentViewState != null) {
                 isTheSame = _currentViewState.OnlyTerminals == onlyTerminals;
+                _currentViewState.OnlyTerminals = onlyTerminals;
             } else {
                 _currentViewState = new CurrentViewState { 
                     OnlyTerminals = onlyTerminals

@@ -161,7 +161,10 @@ namespace FenriNix.ViewModels.Transportation
         public async Task<bool> LoadTranportation()
         {
             if (_airportTransportation == null)
+            {
+                IsBusy = false;
                 return false;
+            }
 
             StopReloadTimer();
             ShowRefreshButton = false;
@@ -172,7 +175,7 @@ namespace FenriNix.ViewModels.Transportation
             {
                 var fromStation = TransportationItem?.SelectedFromStationId;
                 var toStation = TransportationItem?.SelectedToStationId;
-                TransportationItem = await _transportationService.LoadTransportation(_airportTransportation.Id, IsAtAirport, fromStation, toStation, 0, 0);
+                TransportationItem = await _transportationService.LoadTransportation(_airportTransportation.Id, IsAtAirport, fromStation, toStation, Longitude, Latitude);
 
                 if(TransportationItem != null)
                 {

@@ -149,6 +149,8 @@ namespace FenriNix.ViewModels.Maps
                 IsBusy = false;
                 if (HasSavedScrollOffset())
                 {
+                    ImageWidth = imgInfo.OriginalWidth * 0.5 * _imageSizeScaleFactor;
+                    ImageHeight = imgInfo.OriginalHeight * 0.5 * _imageSizeScaleFactor;
                     var (savedScrollX, savedScrollY) = _memCache.GetValue($"ScrollPos_{MapId}", (0.0, 0.0));
                     ScrollToRef?.Invoke(savedScrollX, savedScrollY, false);
                 }

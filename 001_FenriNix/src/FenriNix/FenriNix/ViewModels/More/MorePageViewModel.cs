@@ -160,23 +160,23 @@ namespace FenriNix.ViewModels.More
             Email = currentAirport?.Email;
         }
 
-        private void OpenContact(string contactType)
+        private async void OpenContact(string contactType)
         {
             try
             {
                 switch (contactType)
                 {
                     case "Messenger":
-                        OpenMessenger();
+                        await OpenMessenger();
                         break;
                     case "Mail":
-                        OpenMail();
+                        await OpenMail();
                         break;
                     case "Call":
-                        MakePhoneCall();
+                        await MakePhoneCall();
                         break;
                     case "Disclaimer":
-                        OpenDisclaimer();
+                        await OpenDisclaimer();
                         break;
                     case "Settings":
                         OpenSettings();

@@ -69,6 +69,7 @@ namespace FenriNix.WebApi.Http
                     var result = await http.GetAsync(path, HttpCompletionOption.ResponseHeadersRead);
                     if (result.IsSuccessStatusCode)
                     {
+                        ETag = result.Headers.ETag?.Tag ?? string.Empty;
                         var data = await result.Content.ReadAsStringAsync();
                         return JsonConvert.DeserializeObject<T>(data);
                     }
