@@ -1,7 +1,7 @@
-// Stand-in for MarkdownSharp (here under the namespace ElnoRa): hands the text on to Markdig. Not the real library.
+// Stand-in for MarkdownSharp: hands the text on to Markdig. Not the real library.
 using Markdig;
 
-namespace ElnoRa
+namespace MarkdownSharp
 {
 	public class MarkdownOptions
 	{
@@ -29,13 +29,5 @@ namespace ElnoRa
 		}
 
 		public string Transform(string text) => global::Markdig.Markdown.ToHtml(text ?? "", _pipeline);
-	}
-}
-
-namespace ElnoRa.Forms
-{
-	// The app imports ElnoRa.Forms; nothing in it is called.
-	internal static class FormsNamespace
-	{
 	}
 }
