@@ -28,8 +28,7 @@ namespace FenriNix.Droid
         public bool GetNotificationStatus()
         {
             NotificationManagerCompat notificationManager = NotificationManagerCompat.From(Android.App.Application.Context);
-            bool notificationEnabled = notificationManager.AreNotificationsEnabled();
-            return notificationEnabled;
+            return notificationManager.AreNotificationsEnabled();
         }
 
         public void OpenSettings()

@@ -15,12 +15,10 @@ namespace FenriNix.Droid
             var density = nativeView.Context.Resources.DisplayMetrics.Density;
             nativeView.GetLocationOnScreen(localCords);
 
-            var locationOnScreen = new System.Drawing.PointF(
-                localCords[0] / (float)density,
-                localCords[1] / (float)density
+            return new System.Drawing.PointF(
+                localCords[0] / density,
+                localCords[1] / density
             );
-
-            return locationOnScreen;
         }
 
         public System.Drawing.RectangleF GetCoordinates(VisualElement element, VisualElement parentElement, bool inPixels = false)

@@ -16,25 +16,25 @@ namespace FenriNix.Droid.Services
     [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
     public class FcmService : FirebaseMessagingService
     {
-        private static AndroidSettings AndroidSettings;
+        private static AndroidSettings _androidSettings;
 
         public override void OnCreate()
         {
             base.OnCreate();
 
-            if (FenriNix.Droid.AndroidSettings.Instance == null)
+            if (AndroidSettings.Instance == null)
             {
                 new AndroidSettings(this);
             }
 
-            AndroidSettings = FenriNix.Droid.AndroidSettings.Instance;
+            _androidSettings = AndroidSettings.Instance;
         }
 
         public override void OnNewToken(string token)
         {
             base.OnNewToken(token);
 
-            AndroidSettings.Token = token;
+            _androidSettings.Token = token;
             ServiceLocator.Instance.AppSettings.DeviceId = token;
         }
 
@@ -47,12 +47,12 @@ namespace FenriNix.Droid.Services
                 if (message.Data != null && message.Data.ContainsKey("alert"))
                 {
                     // Retrieve the Alert part
-                    Alert data1 = null;
-                    try { data1 = JsonConvert.DeserializeObject<Alert>(message.Data["alert"]); } catch (JsonException) { }
-                    if (data1 == null)
+                    Alert alert = null;
+                    try { alert = JsonConvert.DeserializeObject<Alert>(message.Data["alert"]); } catch (JsonException) { }
+                    if (alert == null)
                     {
                         // Failed to parse data, return default alert, as debug message
-                        data1 = new Alert()
+                        alert = new Alert()
                         {
                             Title = "Failed to parse Alert object",
                             Body = "Bad JSON in push payload",
@@ -61,33 +61,33 @@ namespace FenriNix.Droid.Services
                     }
 
                     if (message.Data.ContainsKey("appurl"))
-                        data1.Appurl = message.Data["appurl"];
+                        alert.Appurl = message.Data["appurl"];
                     if (message.Data.ContainsKey("title"))
-                        data1.Title = message.Data["title"];
+                        alert.Title = message.Data["title"];
                     if (message.Data.ContainsKey("body"))
-                        data1.Body = message.Data["body"];
+                        alert.Body = message.Data["body"];
                     if (message.Data.ContainsKey("urgent"))
-                        data1.Urgent = message.Data["urgent"];
+                        alert.Urgent = message.Data["urgent"];
                     if (message.Data.ContainsKey("badge"))
-                        data1.Badge = message.Data["badge"];
+                        alert.Badge = message.Data["badge"];
                     if (message.Data.ContainsKey("sound"))
-                        data1.Sound = message.Data["sound"];
+                        alert.Sound = message.Data["sound"];
                     if (message.Data.ContainsKey("url"))
-                        data1.Appurl = message.Data["url"];
+                        alert.Appurl = message.Data["url"];
 
-                    SendNotification(data1);
+                    SendNotification(alert);
                 }
 
                 else if (message.Data != null && message.Data.ContainsKey("type") && message.Data["type"] == "pinch")
                 {
-                    Alert data2 = new Alert();
+                    Alert alert = new Alert();
 
                     if (message.Data.ContainsKey("url"))
-                        data2.Appurl = message.Data["url"];
+                        alert.Appurl = message.Data["url"];
                     if (message.Data.ContainsKey("title"))
-                        data2.Title = message.Data["title"];
+                        alert.Title = message.Data["title"];
 
-                    SendNotification(data2);
+                    SendNotification(alert);
                 }
 
                 else
@@ -113,7 +113,7 @@ namespace FenriNix.Droid.Services
             if (notificationManager == null)
                 return;
 
-            NotificationChannel channel = new NotificationChannel("se.talsario.arlanda.channel", "Flight update", NotificationImportance.High);
+            NotificationChannel channel = new NotificationChannel(MainActivity.CHANNEL_ID, "Flight update", NotificationImportance.High);
             channel.LockscreenVisibility = NotificationVisibility.Public;
             notificationManager.CreateNotificationChannel(channel);
             
