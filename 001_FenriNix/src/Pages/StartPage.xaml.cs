@@ -29,7 +29,7 @@ namespace FenriNix.Pages
         void OnItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
             var vm = BindingContext as StartPageViewModel;
-            vm?.IteamAppearingCommand.Execute(vm.Items.IndexOf(e.Item as StartPageItemViewModel));
+            vm?.ItemAppearingCommand.Execute(vm.Items.IndexOf(e.Item as StartPageItemViewModel));
         }
     }
 }

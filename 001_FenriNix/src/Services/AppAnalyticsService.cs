@@ -47,7 +47,7 @@ namespace FenriNix.Services
             SendEvent(KnownAnalyticEvents.BeginsTutorial, parameters);
         }
 
-        public void CompetesTutorial(string tutorialType)
+        public void CompletesTutorial(string tutorialType)
         {
             var parameters = new Dictionary<string, string>();
             parameters["content_type"] = tutorialType;

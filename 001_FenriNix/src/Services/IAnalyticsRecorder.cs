@@ -7,7 +7,7 @@ namespace FenriNix.Services
         void ViewItemList(string itemCategory, string destination = "", string origin = "", DateTime? startDate = null, DateTime? endDate = null);
         void Search(string searchQuery);
         void BeginsTutorial(string tutorialType);
-        void CompetesTutorial(string tutorialType);
+        void CompletesTutorial(string tutorialType);
         void ViewItem(string flightId = "", string itemId = "", string itemName = "", string itemCategory = "", string searchTerm = "", string destination = "");
         void RecordTapOrClick(string clickOrTapType, string itemId = "");
         void RecordDeepLink(string appUrl);

@@ -11,17 +11,16 @@ namespace FenriNix.ViewModels
     {
         public MainPageViewModel(IUIDispatcher dispatcher, ITalsarioNavigation navigation) : base(dispatcher, navigation)
         {
-            NavigateToParkingCommand = new DelegateCommand(NavigateToParkingPage);
+            NavigateToFlightsCommand = new DelegateCommand(NavigateToFlightsPage);
         }
 
-        public DelegateCommand NavigateToParkingCommand { get; private set; }
+        public DelegateCommand NavigateToFlightsCommand { get; private set; }
 
         public string Title => "Talsario Airports";
         public string FlyoutIcon => "talsariologo";
 
-        private void NavigateToParkingPage()
+        private void NavigateToFlightsPage()
         {
-            var state = Shell.Current.CurrentState;
             Shell.Current.Navigation.PushModalAsync(new FlightsPage());
             Shell.Current.FlyoutIsPresented = false;
         }

@@ -61,15 +61,15 @@ namespace FenriNix.ViewModels.Airports
 			}
 		}
 
-		void AirportSelected(SelectAirportItemViewModel obj)
+		void AirportSelected(SelectAirportItemViewModel selectedAirport)
 		{
             foreach (var item in Airports)
                 item.IsSelected = false;
-            obj.IsSelected = true;
+            selectedAirport.IsSelected = true;
 
             _locationManager.LogManualAirportSelect();
 
-            _configService.ChangeAirport(obj.ICAO);
+            _configService.ChangeAirport(selectedAirport.ICAO);
             DismissChangeAirport();
 		}
 	}

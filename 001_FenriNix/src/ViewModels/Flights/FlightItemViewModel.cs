@@ -12,7 +12,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using flight_parsed = FenriNix.Globalization.Strings;
+using FenriNix.Globalization;
 
 namespace FenriNix.ViewModels.Flights
 {
@@ -305,7 +305,7 @@ namespace FenriNix.ViewModels.Flights
         /// <value>The terminal label.</value>
         public string TerminalLabel
         {
-            get { return flight_parsed.TerminalLabel + " " + TerminalNo; }
+            get { return Strings.TerminalLabel + " " + TerminalNo; }
         }
 
         /// <summary>
@@ -353,11 +353,11 @@ namespace FenriNix.ViewModels.Flights
             {
                 if (IsDeparting)
                 {
-                    return flight_parsed.Bagdrop;
+                    return Strings.Bagdrop;
                 }
                 else
                 {
-                    return flight_parsed.Bagbelt;
+                    return Strings.Bagbelt;
                 }
             }
         }
@@ -403,13 +403,13 @@ namespace FenriNix.ViewModels.Flights
                 {
                     if (_queueInformation?.QueueTimes?.Count > 1)
                     {
-                        QueueTime.QueueTimeViewModel[] arr = _queueInformation?.QueueTimes
+                        QueueTime.QueueTimeViewModel[] terminalQueueTimes = _queueInformation?.QueueTimes
                             .Where(x => x.Name.StartsWith(TerminalLabel, StringComparison.OrdinalIgnoreCase)).ToArray();
-                        if (arr.Length > 0)
+                        if (terminalQueueTimes.Length > 0)
                         {
-                            if (arr.Length > 1)
+                            if (terminalQueueTimes.Length > 1)
                             {
-                                return arr[0].ShortName + " ";
+                                return terminalQueueTimes[0].ShortName + " ";
                             }
                         }
                     }
@@ -429,12 +429,12 @@ namespace FenriNix.ViewModels.Flights
                 {
                     if (_queueInformation?.QueueTimes?.Count > 1)
                     {
-                        QueueTime.QueueTimeViewModel[] arr = _queueInformation?.QueueTimes?.Where(x =>
+                        QueueTime.QueueTimeViewModel[] terminalQueueTimes = _queueInformation?.QueueTimes?.Where(x =>
                             x.Name.StartsWith(TerminalLabel, StringComparison.OrdinalIgnoreCase)).ToArray();
 
-                        if (arr != null && arr.Length > 0)
+                        if (terminalQueueTimes != null && terminalQueueTimes.Length > 0)
                         {
-                            return arr[0].Interval;
+                            return terminalQueueTimes[0].Interval;
                         }
                     }
                     else
@@ -455,12 +455,12 @@ namespace FenriNix.ViewModels.Flights
             {
                 if (IsDeparting)
                 {
-                    QueueTime.QueueTimeViewModel[] arr = _queueInformation?.QueueTimes?.Where(x =>
+                    QueueTime.QueueTimeViewModel[] terminalQueueTimes = _queueInformation?.QueueTimes?.Where(x =>
                         x.Name.StartsWith(TerminalLabel, StringComparison.OrdinalIgnoreCase)).ToArray();
 
-                    if (arr != null && arr.Length > 1)
+                    if (terminalQueueTimes != null && terminalQueueTimes.Length > 1)
                     {
-                        return arr[1].ShortName + " ";
+                        return terminalQueueTimes[1].ShortName + " ";
                     }
                 }
                 return "";
@@ -476,12 +476,12 @@ namespace FenriNix.ViewModels.Flights
             {
                 if (IsDeparting)
                 {
-                    QueueTime.QueueTimeViewModel[] arr = _queueInformation?.QueueTimes?.Where(x =>
+                    QueueTime.QueueTimeViewModel[] terminalQueueTimes = _queueInformation?.QueueTimes?.Where(x =>
                         x.Name.StartsWith(TerminalLabel, StringComparison.OrdinalIgnoreCase)).ToArray();
 
-                    if (arr != null && arr.Length > 1)
+                    if (terminalQueueTimes != null && terminalQueueTimes.Length > 1)
                     {
-                        return arr[1].Interval;
+                        return terminalQueueTimes[1].Interval;
                     }
                 }
                 return "";
@@ -568,7 +568,7 @@ namespace FenriNix.ViewModels.Flights
         }
 
         /// <summary>
-        /// Flight checckin info text (CW20)
+        /// Flight checckin info text
         /// </summary>
         public string CheckInText
         {
@@ -581,7 +581,7 @@ namespace FenriNix.ViewModels.Flights
         /// <value>The airport name.</value>
         public string FromAirportName
         {
-            get { return flight_parsed.Language == "sv" ? _flight.departureAirportSwedish : _flight.departureAirportEnglish;  }
+            get { return Strings.Language == "sv" ? _flight.departureAirportSwedish : _flight.departureAirportEnglish;  }
         }
         
         /// <summary>
@@ -590,7 +590,7 @@ namespace FenriNix.ViewModels.Flights
         /// <value>The airport name.</value>
         public string ToAirportName
         {
-            get { return flight_parsed.Language == "sv" ? _flight.arrivalAirportSwedish : _flight.arrivalAirportEnglish; }
+            get { return Strings.Language == "sv" ? _flight.arrivalAirportSwedish : _flight.arrivalAirportEnglish; }
         }
 
         /// <summary>
@@ -634,8 +634,6 @@ namespace FenriNix.ViewModels.Flights
         {
             get
             {
-                DateTime scheduledDate = ScheduledDateTime;
-
                 if (ScheduledDateTime == DateTime.MinValue)
                 {
                     return "";
@@ -643,7 +641,7 @@ namespace FenriNix.ViewModels.Flights
 
                 string date = "";
 
-                if (flight_parsed.Language == "sv")
+                if (Strings.Language == "sv")
                 {
                     date = ScheduledDateTime.ToString("dddd ", new CultureInfo("sv-SE")) + ScheduledDateTime.ToString("dd/MM", CultureInfo.InvariantCulture);
 
@@ -671,11 +669,11 @@ namespace FenriNix.ViewModels.Flights
             {
                 if (IsArriving)
                 {
-                    return flight_parsed.Language == "sv" ? _flight.departureAirportSwedish : _flight.departureAirportEnglish;
+                    return Strings.Language == "sv" ? _flight.departureAirportSwedish : _flight.departureAirportEnglish;
                 }
                 else
                 {
-                    return flight_parsed.Language == "sv" ? _flight.arrivalAirportSwedish : _flight.arrivalAirportEnglish;
+                    return Strings.Language == "sv" ? _flight.arrivalAirportSwedish : _flight.arrivalAirportEnglish;
                 }
             }
         }
@@ -797,7 +795,7 @@ namespace FenriNix.ViewModels.Flights
                 {
                     foreach (var viaDestination in _flight.viaDestinations)
                     {
-                        viaDestinationsString += (flight_parsed.Language == "sv" ? viaDestination.airportSwedish : viaDestination.airportEnglish) + ", ";
+                        viaDestinationsString += (Strings.Language == "sv" ? viaDestination.airportSwedish : viaDestination.airportEnglish) + ", ";
                     }
 
                     viaDestinationsString = viaDestinationsString.TrimEnd(new char[] { ',', ' ' });
@@ -864,7 +862,7 @@ namespace FenriNix.ViewModels.Flights
         }
 
         /// <summary>
-        /// Gets the remarks as a single string (only first remark returned to prevent flooding screen with repetive Issue #201).
+        /// Gets the remarks as a single string (only first remark returned to prevent flooding screen).
         /// </summary>
         /// <value>The remarks string.</value>
         public string RemarksStringShort
@@ -900,7 +898,7 @@ namespace FenriNix.ViewModels.Flights
             {
                 if (HasAutomatCheckin)
                 {
-                    return flight_parsed.CheckinKiosk;
+                    return Strings.CheckinKiosk;
                 }
 
                 return string.Format("{0}-{1}", _flight.checkIn?.checkInDeskFrom, _flight.checkIn?.checkInDeskTo).Trim(new char[] { ' ', '-' });
@@ -947,7 +945,7 @@ namespace FenriNix.ViewModels.Flights
             {
                 if (HasNegativeStatus)
                 {
-                    return flight_parsed.ContactAirline + "\r" + _flight.epiAirline?.Contact?.PhoneNumber;
+                    return Strings.ContactAirline + "\r" + _flight.epiAirline?.Contact?.PhoneNumber;
                 }
 
                 return string.Empty;
@@ -999,9 +997,9 @@ namespace FenriNix.ViewModels.Flights
 
         private void BindRemarks()
         {
-            if (flight_parsed.Language == "sv" ? _flight.remarksSwedish != null : _flight.remarksEnglish != null)
+            if (Strings.Language == "sv" ? _flight.remarksSwedish != null : _flight.remarksEnglish != null)
             {
-                _remarks = (flight_parsed.Language == "sv" ? _flight.remarksSwedish : _flight.remarksEnglish).Select(remark => new ExtendedRemarkViewModel(remark.text, remark.indicator)).ToList();
+                _remarks = (Strings.Language == "sv" ? _flight.remarksSwedish : _flight.remarksEnglish).Select(remark => new ExtendedRemarkViewModel(remark.text, remark.indicator)).ToList();
             }
             else
             {
@@ -1062,7 +1060,7 @@ namespace FenriNix.ViewModels.Flights
         /// <returns><c>true</c> if data loaded</returns>
         public async Task<bool> LoadDestinationInfo()
         {
-            FlightDestinationInfo = await ServiceLocator.Instance.TalsarioApi.GetDestinationInfo(_flight.flightLegIdentifier.departureAirportIata, _flight.epiAirport.CityCode, flight_parsed.Language);
+            FlightDestinationInfo = await ServiceLocator.Instance.TalsarioApi.GetDestinationInfo(_flight.flightLegIdentifier.departureAirportIata, _flight.epiAirport.CityCode, Strings.Language);
             BindDestinationInfo();
 
             return FlightDestinationInfo != null && FlightDestinationInfo.ImageUrl != null;
@@ -1076,7 +1074,7 @@ namespace FenriNix.ViewModels.Flights
             if (FlightDestinationInfo != null && !string.IsNullOrWhiteSpace(FlightDestinationInfo.ImageUrl))
             {
                 DestinationImageUrl = "https://www.airportguide.example" + FlightDestinationInfo.ImageUrl;
-                if (flight_parsed.Language == "sv")
+                if (Strings.Language == "sv")
                 {
                     DestinationPageUrl = "https://se.airportguide.example/" + ViewModelLocator.Instance.CurrentAirportViewModel.UrlFriendlyName + "/destinationer/" + FlightDestinationInfo.PageNameUrl + "?appcontext=1";
                 }
@@ -1093,7 +1091,7 @@ namespace FenriNix.ViewModels.Flights
 
         /// <summary>
         /// Gets the URL to the checkin page at the airlines website
-        /// Is only visible when the user is close to the departure (Issue #234)
+        /// Is only visible when the user is close to the departure
         /// </summary>
         /// <returns>Mobile checkin URL, or null if checkin is not open</returns>
         public virtual string GetCheckinUrl()

@@ -489,13 +489,13 @@ namespace FenriNix.ViewModels.Flights
             {
                 try
                 {
-                    var res = t.Result;
+                    var loadedFlights = t.Result;
                     // We need to provide a dispatcher because this is a background thread and we want to modify the UI
                     Dispatcher.InvokeOnMainThread(() =>
                     {
                         // a load for the other list type, left behind by a switch, is dropped
                         if (loadingType == _flightType)
-                            FlightsDataLoaded(res);
+                            FlightsDataLoaded(loadedFlights);
                     });
                 }
                 catch (Exception e)
@@ -586,10 +586,10 @@ namespace FenriNix.ViewModels.Flights
             {
                 // if today, try scrolling to current time
                 now = now.ToSwedishDateTime();
-                var firstIndex = Flights.FirstOrDefault(x => x.ScheduledDateTime >= now) ??
-                                 Flights.LastOrDefault();
-                if (firstIndex != null)
-                    ScrollToItemHook?.Invoke(firstIndex);
+                var firstFlight = Flights.FirstOrDefault(x => x.ScheduledDateTime >= now) ??
+                                  Flights.LastOrDefault();
+                if (firstFlight != null)
+                    ScrollToItemHook?.Invoke(firstFlight);
             }
             else
             {
@@ -605,8 +605,8 @@ namespace FenriNix.ViewModels.Flights
             {
                 DateTime date = _dateTimeShim.Now;
                 date = date.AddDays(i);
-                string date1 = date.ToString("yyyy'-'MM'-'dd");
-                Dates.Add(date1);
+                string dateText = date.ToString("yyyy'-'MM'-'dd");
+                Dates.Add(dateText);
             }
             try
             {

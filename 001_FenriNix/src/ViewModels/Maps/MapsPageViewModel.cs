@@ -86,25 +86,25 @@ namespace FenriNix.ViewModels.Maps
 
         public DelegateCommand<MapsItemViewModel> MapSelectedCommand { get; }
 
-        private MapsItemViewModel _selectedTerminal;
+        private MapsItemViewModel _selectedMap;
         public MapsItemViewModel SelectedMap
         {
-            set => SetProperty(ref _selectedTerminal, value);
-            get => _selectedTerminal;
+            set => SetProperty(ref _selectedMap, value);
+            get => _selectedMap;
         }
         private bool _hasLoadedData;
         private bool _singleMap;
         private bool _isVisible;
 
-        private void MapSelected(MapsItemViewModel terminal)
+        private void MapSelected(MapsItemViewModel map)
         {
-            if(terminal == null)
+            if(map == null)
                 return;
 
-            var mapId = terminal.Id;
-            var title = terminal.LongName;
-            var imageUrl = terminal.ImageUrl;
-            var scaleFactor = terminal.ScaleFactor;
+            var mapId = map.Id;
+            var title = map.LongName;
+            var imageUrl = map.ImageUrl;
+            var scaleFactor = map.ScaleFactor;
 
             SelectedMap = null; // clear the selection
 

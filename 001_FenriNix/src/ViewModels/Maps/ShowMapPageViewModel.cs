@@ -60,8 +60,7 @@ namespace FenriNix.ViewModels.Maps
         {
             base.OnNavigatedTo(parameters);
 
-            var mapId = parameters.GetValue<int>("mapId");
-            MapId = mapId;
+            MapId = parameters.GetValue<int>("mapId");
             Title = parameters.GetValue<string>("title");
             ImageUrl = parameters.GetValue<string>("imageUrl");
             if (parameters.TryGetValue("scaleFactor", out double imageSizeScaleFactor))

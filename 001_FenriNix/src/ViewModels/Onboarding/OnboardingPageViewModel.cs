@@ -98,7 +98,7 @@ namespace FenriNix.ViewModels.Onboarding
         void GoToApplication()
         {
             _appSettings.OnboardingCompleted = true;
-            _analyticsRecorder.CompetesTutorial("app_onboarding");
+            _analyticsRecorder.CompletesTutorial("app_onboarding");
             _appShim.EnterLoadingMode();
         }
 

@@ -56,8 +56,6 @@ namespace FenriNix.ViewModels.Parking
 
             var url = ViewModelLocator.Instance.CurrentAirportViewModel.MobileSettings?.ParkingBookingUrl;
 
-            var app = Application.Current as App;
-
             if (!string.IsNullOrWhiteSpace(pendingDeeplink))
             {
                 if (IsParkingBookingSiteUrl(pendingDeeplink, url))

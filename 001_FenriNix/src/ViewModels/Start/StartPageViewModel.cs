@@ -120,7 +120,7 @@ namespace FenriNix.ViewModels.Start
         public DelegateCommand RefreshPageCommand { get; private set; }
         public DelegateCommand SlotAdviceCalendarCommand { get; private set; }
         public DelegateCommand<string> OpenParkingCommand { get; }
-        public DelegateCommand<object> IteamAppearingCommand { get; }
+        public DelegateCommand<object> ItemAppearingCommand { get; }
 
         public DelegateCommand SelectSlotAdviceCommand { get; private set; }
         public DelegateCommand CloseSlotAdviceCommand { get; private set; }
@@ -213,7 +213,7 @@ namespace FenriNix.ViewModels.Start
             ShowDeparturesPageCommand = new DelegateCommand(ShowDeparturesPage);
             ShowArrivalsPageCommand = new DelegateCommand(ShowArrivalsPage);
             OpenParkingCommand = new DelegateCommand<string>(OpenParkingPage);
-            IteamAppearingCommand = new DelegateCommand<object>(ItemAppearing);
+            ItemAppearingCommand = new DelegateCommand<object>(ItemAppearing);
             RefreshPageCommand = new DelegateCommand(async () => { await RefreshPage(); });
             SelectSlotAdviceCommand = new DelegateCommand(ShowSlotAdvicePage);
             CloseSlotAdviceCommand = new DelegateCommand(HideSlotAdvicePage);

@@ -201,8 +201,8 @@ namespace FenriNix.ViewModels.Terminals
                 if (Buttons.FirstOrDefault(b => b.ButtonGroupName == button.ButtonGroupName && b.IsSelected) == null)
                     Buttons.First(b => b.ButtonGroupName == button.ButtonGroupName && b.IsSelectAll).IsSelected = true;
 
-                var anyNotSelected = Buttons.Where(x => x.ButtonGroupName == button.ButtonGroupName && !x.IsSelectAll).All(x => x.IsSelected);
-                if(anyNotSelected)
+                var allSelected = Buttons.Where(x => x.ButtonGroupName == button.ButtonGroupName && !x.IsSelectAll).All(x => x.IsSelected);
+                if(allSelected)
                 {
                     Buttons.Where(x => x.ButtonGroupName == button.ButtonGroupName && !x.IsSelectAll).ToList().ForEach(x => x.IsSelected = false);
                     Buttons.First(b=> b.ButtonGroupName == button.ButtonGroupName && b.IsSelectAll).IsSelected = true;

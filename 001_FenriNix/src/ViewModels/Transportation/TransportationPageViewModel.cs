@@ -219,8 +219,8 @@ namespace FenriNix.ViewModels.Transportation
                     vm.AddItem(item.Id, item.FriendlyName);
                 }
 
-                var p = new NavigationParameters();
-                Navigation.PushModalAsync(KnownPage.ListPicker, p, true);
+                var navParams = new NavigationParameters();
+                Navigation.PushModalAsync(KnownPage.ListPicker, navParams, true);
             }
             catch (Exception e)
             {
@@ -245,8 +245,8 @@ namespace FenriNix.ViewModels.Transportation
                     vm.AddItem(item.Id, item.FriendlyName);
                 }
 
-                var p = new NavigationParameters();
-                Navigation.PushModalAsync(KnownPage.ListPicker, p, true);
+                var navParams = new NavigationParameters();
+                Navigation.PushModalAsync(KnownPage.ListPicker, navParams, true);
             }
             catch (Exception e)
             {

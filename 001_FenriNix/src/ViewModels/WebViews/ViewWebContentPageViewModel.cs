@@ -1,6 +1,6 @@
 using Prism.Commands;
 using Prism.Navigation;
-using FenriNix.Services; using FenriNix.ViewModels.WebViews;
+using FenriNix.Services;
 
 namespace FenriNix.ViewModels.WebViews
 {
