@@ -19,7 +19,7 @@ namespace FenriNix.Behaviors
 
         void WebViewOnNavigating(object sender, WebNavigatingEventArgs e)
         {
-            var uri = (WebView)sender;
+            var webView = (WebView)sender;
         }
     }
 }

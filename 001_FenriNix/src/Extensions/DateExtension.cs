@@ -40,20 +40,17 @@ namespace FenriNix.Extensions
 
         public static string ToTalsarioDateString(this DateTime date)
         {
-            var d = date.ToString("dd MMMM yyyy", CultureInfo.InvariantCulture);
-            return d;
+            return date.ToString("dd MMMM yyyy", CultureInfo.InvariantCulture);
         }
 
         public static string ToTalsarioDateTimeString(this DateTime date)
         {
-            var d = date.ToString("dd MMMM yyyy - HH:mm", CultureInfo.InvariantCulture);
-            return d;
+            return date.ToString("dd MMMM yyyy - HH:mm", CultureInfo.InvariantCulture);
         }
 
         public static string ToTalsarioShortDateTimeString(this DateTime date)
         {
-            var d = date.ToString("d'/'M'/'yy HH:mm", CultureInfo.InvariantCulture);
-            return d;
+            return date.ToString("d'/'M'/'yy HH:mm", CultureInfo.InvariantCulture);
         }
 
         public static string ToFlightItemDateTimeString(this DateTime? date)

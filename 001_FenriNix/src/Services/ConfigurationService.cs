@@ -43,7 +43,6 @@ namespace FenriNix.Services
 	    {
 	        get
 	        {
-	            var _ = _lastUpdate;
 	            return DateTime.Now - _lastUpdate > TimeSpan.FromMinutes(15);
 	        }
 	    }

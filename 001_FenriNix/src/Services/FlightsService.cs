@@ -145,8 +145,8 @@ namespace FenriNix.Services
 
         private bool UseCachedData(FlightsType flightsType)
         {
-            var data = _lastUpdated[flightsType];
-            if (data == DateTime.MinValue)
+            var lastUpdated = _lastUpdated[flightsType];
+            if (lastUpdated == DateTime.MinValue)
             {
                 return false;
             }

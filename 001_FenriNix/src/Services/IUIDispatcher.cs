@@ -4,6 +4,6 @@ namespace FenriNix.Services
 {
     public interface IUIDispatcher
     {
-        void InvokeOnMainThread(Action a);
+        void InvokeOnMainThread(Action action);
     }
 }

@@ -184,26 +184,26 @@ namespace FenriNix.Services
                     }
 
                     var type = f.arrivalTime != null ? FlightsType.Arrival : FlightsType.Departure;
-                    FlightItemViewModel nf;
+                    FlightItemViewModel loadedFlight;
                     if (type == FlightsType.Departure)
                     {
                         var airport = f.flightLegIdentifier?.departureAirportIata;
-                        nf = await _flightsService.LoadDepartureFlight(scheduledTime, f.flightId, airport);
+                        loadedFlight = await _flightsService.LoadDepartureFlight(scheduledTime, f.flightId, airport);
                     }
                     else
                     {
                         var airport = f.flightLegIdentifier?.arrivalAirportIata;
-                        nf = await _flightsService.LoadArrivingFlight(scheduledTime, f.flightId, airport);
+                        loadedFlight = await _flightsService.LoadArrivingFlight(scheduledTime, f.flightId, airport);
                     }
 
-                    if (nf == null)
+                    if (loadedFlight == null)
                     {
                         newFlightsList.Add(f);
                         continue;
                     }
-                    nf.IsFavorite = true;
+                    loadedFlight.IsFavorite = true;
 
-                    newFlightsList.Add(nf.Raw);
+                    newFlightsList.Add(loadedFlight.Raw);
                 }
                 catch (Exception error)
                 {

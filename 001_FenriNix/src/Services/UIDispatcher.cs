@@ -5,6 +5,6 @@ namespace FenriNix.Services
 {
     public class UIDispatcher : IUIDispatcher
     {
-        public void InvokeOnMainThread(Action a) => Application.Current.Dispatcher.BeginInvokeOnMainThread(a);
+        public void InvokeOnMainThread(Action action) => Application.Current.Dispatcher.BeginInvokeOnMainThread(action);
     }
 }

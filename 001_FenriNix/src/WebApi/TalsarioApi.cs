@@ -170,8 +170,7 @@ namespace FenriNix.WebApi
 
             string airportIata = apOverride != null ? apOverride.IATA : ViewModelLocator.Instance.CurrentAirportViewModel.IATA;
 
-            var data = await _webApi.LoadFlights(_language, airportIata, dateString, isArriving, flightToFind, utcDateTimeString);
-            return data;
+            return await _webApi.LoadFlights(_language, airportIata, dateString, isArriving, flightToFind, utcDateTimeString);
         }
 
         /// <summary>
@@ -181,8 +180,7 @@ namespace FenriNix.WebApi
         /// <returns></returns>
         public async Task<List<SalesPoint>> LoadSalesPoints(string salespointstype)
         {
-            var data = await _webApi.LoadSalesPoints(_language, ViewModelLocator.Instance.CurrentAirportViewModel.ICAO, salespointstype);
-            return data;
+            return await _webApi.LoadSalesPoints(_language, ViewModelLocator.Instance.CurrentAirportViewModel.ICAO, salespointstype);
         }
 
         /// <summary>
@@ -196,8 +194,7 @@ namespace FenriNix.WebApi
         /// <param name="latitude"></param>
         public async Task<TransportationData> LoadTransportation(string transporterId, bool isAtAirport, string fromStationId, string toStationId, double longitude, double latitude)
         {
-            var data = await _webApi.LoadTransportation(_language, ViewModelLocator.Instance.CurrentAirportViewModel.IATA, transporterId, isAtAirport, fromStationId, toStationId, longitude, latitude);
-            return data;
+            return await _webApi.LoadTransportation(_language, ViewModelLocator.Instance.CurrentAirportViewModel.IATA, transporterId, isAtAirport, fromStationId, toStationId, longitude, latitude);
         }
 
         /// <summary>

@@ -24,8 +24,7 @@ namespace FenriNix.Services.IO
             using (FileStream file = File.Open(Path.Combine(_basePath, filename), FileMode.Open, FileAccess.Read, FileShare.Read))
             using (StreamReader reader = new StreamReader(file))
             {
-                string res = await reader.ReadToEndAsync();
-                return res;
+                return await reader.ReadToEndAsync();
             }
         }
 
@@ -34,9 +33,9 @@ namespace FenriNix.Services.IO
             try
             {
                 using (FileStream file = File.Open(Path.Combine(_basePath, filename), FileMode.Create, FileAccess.Write, FileShare.Read))
-                using (StreamWriter reader = new StreamWriter(file))
+                using (StreamWriter writer = new StreamWriter(file))
                 {
-                    await reader.WriteAsync(data);
+                    await writer.WriteAsync(data);
                 }
             }
             catch (Exception)

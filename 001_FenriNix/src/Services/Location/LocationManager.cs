@@ -76,16 +76,16 @@ namespace FenriNix.Services.Location
             double distanceToESSB = -1;
             double distanceToESSA = -1;
 
-            foreach (Airport a in _configService.ConfigurationData.AirportsContainer.Airports)
+            foreach (Airport airport in _configService.ConfigurationData.AirportsContainer.Airports)
             {
-                currDistance = CalcDistance(new GeoLocation(Double.Parse(a.Longitude, CultureInfo.InvariantCulture), Double.Parse(a.Latitude, CultureInfo.InvariantCulture)), lastKnownLocation);
+                currDistance = CalcDistance(new GeoLocation(Double.Parse(airport.Longitude, CultureInfo.InvariantCulture), Double.Parse(airport.Latitude, CultureInfo.InvariantCulture)), lastKnownLocation);
                 if (currDistance < closestDistance)
                 {
                     closestDistance = currDistance;
-                    foundAirport = a;
-                    if (a.ICAO == "ESSA")
+                    foundAirport = airport;
+                    if (airport.ICAO == "ESSA")
                         distanceToESSA = currDistance;
-                    else if (a.ICAO == "ESSB")
+                    else if (airport.ICAO == "ESSB")
                         distanceToESSB = currDistance;
                 }
             }
@@ -116,16 +116,16 @@ namespace FenriNix.Services.Location
             double distanceToESSB = -1;
             double distanceToESSA = -1;
 
-            foreach (Airport a in _configService.ConfigurationData.AirportsContainer.Airports)
+            foreach (Airport airport in _configService.ConfigurationData.AirportsContainer.Airports)
             {
-                currDistance = CalcDistance(new GeoLocation(Double.Parse(a.Longitude, CultureInfo.InvariantCulture), Double.Parse(a.Latitude, CultureInfo.InvariantCulture)), lastKnownLocation);
+                currDistance = CalcDistance(new GeoLocation(Double.Parse(airport.Longitude, CultureInfo.InvariantCulture), Double.Parse(airport.Latitude, CultureInfo.InvariantCulture)), lastKnownLocation);
                 if (currDistance < closestDistance)
                 {
                     closestDistance = currDistance;
-                    foundAirport = a;
-                    if (a.ICAO == "ESSA")
+                    foundAirport = airport;
+                    if (airport.ICAO == "ESSA")
                         distanceToESSA = currDistance;
-                    else if (a.ICAO == "ESSB")
+                    else if (airport.ICAO == "ESSB")
                         distanceToESSB = currDistance;
                 }
             }

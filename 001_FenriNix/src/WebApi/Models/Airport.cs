@@ -56,8 +56,7 @@ namespace FenriNix.WebApi.Models
             var token = Newtonsoft.Json.Linq.JToken.Load(reader);
             if (token.Type == Newtonsoft.Json.Linq.JTokenType.Array)
             {
-                var target = token.ToObject<List<Airport.AirportServiceType>>(serializer);
-                return target;
+                return token.ToObject<List<Airport.AirportServiceType>>(serializer);
             }
             else
                 return Airport.AirportServiceType.Unknown;
