@@ -38,7 +38,7 @@ namespace FenriNix.Controls.StartPageViews
             };
             flightsLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("MyFlights"));
 
-            var templateLoader = new hp { root = this };
+            var templateLoader = new FlightItemTemplate { root = this };
             var itemTemplate = new DataTemplate(templateLoader.LoadDataTemplate);
             templateLoader.parentValues = new object[] { itemTemplate, flightsLayout, scrollView, this };
             BindableLayout.SetItemTemplate(flightsLayout, itemTemplate);
@@ -47,7 +47,7 @@ namespace FenriNix.Controls.StartPageViews
             this.Content = scrollView;
         }
 
-        private sealed partial class hp
+        private sealed partial class FlightItemTemplate
         {
             internal object[] parentValues;
             internal MyFavoriteFlights root;

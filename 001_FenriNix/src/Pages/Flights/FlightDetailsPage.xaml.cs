@@ -16,7 +16,7 @@ namespace FenriNix.Pages.Flights
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FlightDetailsPage : ContentPage
     {
-        private bool _isIpad = false;
+        private bool _isTablet = false;
         private bool _toolbarAdded = false;
 
         public FlightDetailsPage ()
@@ -75,7 +75,7 @@ namespace FenriNix.Pages.Flights
 
                 _toolbarAdded = true;
 
-                if (_isIpad)
+                if (_isTablet)
                 {
                     Device.InvokeOnMainThreadAsync(() =>
                     {
@@ -102,7 +102,7 @@ namespace FenriNix.Pages.Flights
             base.OnAppearing();
             if (Device.Idiom == TargetIdiom.Tablet)
             {
-                _isIpad = true;
+                _isTablet = true;
             }
             if (!_toolbarAdded)
             {
@@ -144,17 +144,17 @@ namespace FenriNix.Pages.Flights
                 {
                     DestinationInfo.VerticalOptions = LayoutOptions.FillAndExpand;
                     DestinationImage.VerticalOptions = LayoutOptions.FillAndExpand;
-                    myGrid.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(1, GridUnitType.Star) } };
-                    myGrid1.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(2, GridUnitType.Star) } };
-                    myGrid2.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(1, GridUnitType.Star) } };
+                    DestinationNameGrid.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(1, GridUnitType.Star) } };
+                    DestinationWeatherGrid.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(2, GridUnitType.Star) } };
+                    DestinationLocalTimeGrid.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(1, GridUnitType.Star) } };
                 }
                 else
                 {
                     DestinationInfo.VerticalOptions = LayoutOptions.CenterAndExpand;
                     DestinationImage.VerticalOptions = LayoutOptions.Center;
-                    myGrid.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(0.15, GridUnitType.Star) } };
-                    myGrid1.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(0.5, GridUnitType.Star) } };
-                    myGrid2.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(0.35, GridUnitType.Star) } };
+                    DestinationNameGrid.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(0.15, GridUnitType.Star) } };
+                    DestinationWeatherGrid.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(0.5, GridUnitType.Star) } };
+                    DestinationLocalTimeGrid.RowDefinitions = new RowDefinitionCollection { new RowDefinition { Height = new Xamarin.Forms.GridLength(0.35, GridUnitType.Star) } };
                 }
                 await vm.ShowDestinationInfoAsync();
             }
@@ -170,12 +170,12 @@ namespace FenriNix.Pages.Flights
                 {
                     if (!(ContainerFrame.GestureRecognizers?.Any() ?? false) && vm.Flight?.ShowDestinationInfo == true)
                     {
-                        var grInfo = new TapGestureRecognizer { Command = new Command(() => DestinationInfo_Tapped(ContainerFrame, EventArgs.Empty)) };
-                        ContainerFrame.GestureRecognizers.Add(grInfo);
+                        var destinationTap = new TapGestureRecognizer { Command = new Command(() => DestinationInfo_Tapped(ContainerFrame, EventArgs.Empty)) };
+                        ContainerFrame.GestureRecognizers.Add(destinationTap);
                     }
                 }
-                var grCodehares = new TapGestureRecognizer { Command = new Command(() => FlightCodesharesMore_Tapped(CodesharesLabel, EventArgs.Empty)) };
-                CodesharesLabel.GestureRecognizers.Add(grCodehares);
+                var codesharesTap = new TapGestureRecognizer { Command = new Command(() => FlightCodesharesMore_Tapped(CodesharesLabel, EventArgs.Empty)) };
+                CodesharesLabel.GestureRecognizers.Add(codesharesTap);
 
                 vm.ToolBarItems.Clear();
                 UpdateNavigationBar();

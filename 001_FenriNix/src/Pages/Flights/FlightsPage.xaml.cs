@@ -29,24 +29,24 @@ namespace FenriNix.Pages.Flights
 
 
             bool hasAltered = false;
-            if(myGrid.IsVisible)
+            if(HelpOverlay.IsVisible)
             {
                 Device.StartTimer(new TimeSpan(0, 0, 2), () =>
                 {
                     if(!hasAltered)
                     {
-                        mySwitch.IsToggled = true;
-                        mySwitch2.IsToggled = true;
+                        FlightHelpSwitch.IsToggled = true;
+                        DirectionHelpSwitch.IsToggled = true;
                         hasAltered = true;
                     }
                     else
                     {
-                        mySwitch.IsToggled = false;
-                        mySwitch2.IsToggled = false;
+                        FlightHelpSwitch.IsToggled = false;
+                        DirectionHelpSwitch.IsToggled = false;
                         hasAltered = false;
                     }
 
-                    return myGrid.IsVisible;
+                    return HelpOverlay.IsVisible;
 
                 });
             }
@@ -116,14 +116,14 @@ namespace FenriNix.Pages.Flights
                 if (width > height)
                 {
                     //landscape orientation
-                    grid1.IsVisible = false;
-                    grid2.IsVisible = true;
+                    PortraitSearchGrid.IsVisible = false;
+                    LandscapeSearchGrid.IsVisible = true;
                 }
                 else
                 {
                     //portrait orientation
-                    grid1.IsVisible = true;
-                    grid2.IsVisible = false;
+                    PortraitSearchGrid.IsVisible = true;
+                    LandscapeSearchGrid.IsVisible = false;
                 }
             }
         }
@@ -159,22 +159,22 @@ namespace FenriNix.Pages.Flights
                 float animationLength = 400;
                 if(yMovement < 400)
                 {
-                    var percentage = (float)yMovement / 400f;
+                    var percentage = yMovement / 400f;
                     animationLength = animationLength * percentage;
                 }
 
                 await TheDot.TranslateTo(switchRect.X, switchRect.Y - switchRect.Height, 0);
-                AL.IsVisible = true;
+                DotLayout.IsVisible = true;
                 await TheDot.TranslateTo(switchRect.X - 30, (labelRect.Y - topSafeArea),
                                      (uint)animationLength);
                 await Task.Delay(100);
 
                 MessagingCenter.Send<string>("App", "FavoritesAnimated");
-                AL.IsVisible = false;
+                DotLayout.IsVisible = false;
             }
             catch(Exception)
             {
-                AL.IsVisible = false;
+                DotLayout.IsVisible = false;
             }
         }
     }

@@ -87,10 +87,10 @@ namespace FenriNix.Pages.Onboarding
 
         private void DisableAllButtons()
         {
-            foreach (var b in _allStepButtons)
+            foreach (var button in _allStepButtons)
             {
-                if (b.Id != StepFourButton.Id)
-                    b.IsEnabled = false;
+                if (button.Id != StepFourButton.Id)
+                    button.IsEnabled = false;
             }
         }
     }
